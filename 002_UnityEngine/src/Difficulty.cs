@@ -1,0 +1,9 @@
+/// <summary>
+/// The ordinals run from easiest to hardest.
+/// </summary>
+public enum Difficulty
+{
+    Easy,
+    Medium,
+    Hard
+}

@@ -1,0 +1,10 @@
+/// <summary>
+/// Byte-backed. None is the default value.
+/// </summary>
+public enum EEngineMode : byte
+{
+    None,
+    Low,
+    Neutral,
+    Overtake
+}

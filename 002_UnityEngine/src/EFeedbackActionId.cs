@@ -1,0 +1,10 @@
+/// <summary>
+/// Byte-backed and numbered implicitly, so the order must stay fixed.
+/// </summary>
+public enum EFeedbackActionId : byte
+{
+    SlowDown,
+    SpeedUp,
+    PitStop,
+    PitStopWet
+}

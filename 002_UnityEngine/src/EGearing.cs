@@ -1,0 +1,11 @@
+/// <summary>
+/// Byte-backed. None is the default and Manual comes after the presets.
+/// </summary>
+public enum EGearing : byte
+{
+    None,
+    Acceleration,
+    Neutral,
+    TopSpeed,
+    Manual
+}

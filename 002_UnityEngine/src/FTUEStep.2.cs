@@ -1,0 +1,46 @@
+/// <summary>
+/// The steps are spaced apart so new steps can be inserted without renumbering. Intro is implicitly
+/// 0 and Ended is the highest value at 1000.
+/// </summary>
+public enum FTUEStep
+{
+    Intro,
+    Qualify_Loading = 7,
+    Qualify_Intro = 10,
+    Qualify_Setup = 20,
+    Qualify_PickTyres = 40,
+    Qualify_MechanicsIntro = 50,
+    Qualify_MechanicBars = 60,
+    Qualify_Aerodynamics = 70,
+    Qualify_Gearing = 80,
+    Qualify_SendOut = 90,
+    Qualify_WatchLap = 100,
+    Qualify_NowOtherDriver = 110,
+    Qualify_SetUpOtherDriver = 120,
+    Qualify_Standings = 130,
+    Race_Begin = 200,
+    Race_FuelInfo = 205,
+    Race_SpeedControls = 210,
+    Race_WaitForSwitchDrivers = 220,
+    Race_SwitchDrivers = 240,
+    Race_WaitForCameraRotate = 250,
+    Race_CameraRotate = 255,
+    Race_WaitForCameraToggle = 256,
+    Race_CameraToggle = 257,
+    Race_WaitForTyresToWearDown = 260,
+    Race_TyreWear = 270,
+    Race_PitStopBtn = 280,
+    Race_SwapTyres = 290,
+    Race_DriverPitting = 300,
+    Race_NormalPlay = 310,
+    Race_CompleteFireworks = 400,
+    NewRace_RaceBtn = 500,
+    NewRace_1v1 = 510,
+    NewRace_NextSeries = 520,
+    NewRace_Series1 = 530,
+    NewRace_Matchmaking = 540,
+    NewRace_Loading = 550,
+    NewRace_Rival = 610,
+    NewRace_BeatRival = 620,
+    Ended = 1000
+}

@@ -1,0 +1,24 @@
+// This is the generic interface the Screen script
+// uses to talk to listeners generally
+
+using UnityEngine;
+
+/// <summary>
+/// Every source parameter defaults to null, so implementers must allow calls that have no source
+/// object.
+/// </summary>
+public interface IScreenEventListener {
+    void Open();
+    void Close();
+    void OnBackButton();
+    void Confirm(GameObject source = null);
+    void Cancel(GameObject source = null);
+    void Prev(GameObject source = null);
+    void Next(GameObject source = null);
+
+    void GoToScreen(ScreenNames target, GameObject source = null);
+    void OpenPopup(PopupNames target, GameObject source = null);
+
+    void Select(int index, GameObject source = null);
+    void Deselect(int index, GameObject source = null);
+}
