@@ -1104,7 +1104,7 @@ public partial class AICar : MonoBehaviour
 
     public void StartQualify()
     {
-        if (RaceManager.GetRaceMode() != RaceManager.F1RaceMode.Inactive)
+        if (RaceManager.GetRaceMode() != RaceManager.F1RaceMode.None)
         {
             RaceManager.SetRaceMode(RaceManager.F1RaceMode.Qualifying);
         }
@@ -3427,6 +3427,10 @@ public partial class AICar : MonoBehaviour
         }
     }
 
+    // The breakdown feedback of each EBreakdownComponentIndex: the feedback ids run in another order.
+    static readonly EFeedbackId[] k_breakdownFeedback = { EFeedbackId.BreakdownFrontWing, EFeedbackId.BreakdownRearWing,
+        EFeedbackId.BreakdownSuspension, EFeedbackId.BreakdownBrakes, EFeedbackId.BreakdownEngine, EFeedbackId.BreakdownGearbox };
+
     protected void UpdateBreakdowns(float dt)
     {
         if (m_breakdownComponentIndex == -1 && !RaceManager.IsFTUE)
@@ -3442,8 +3446,7 @@ public partial class AICar : MonoBehaviour
                     m_breakdownComponentIndex = i;
                     if (Type == ECarType.LocalPlayer)
                     {
-                        // Feedback ids follow the component order from FrontWingBroken.
-                        RaceManager.Commentary.PlayFeedback((EFeedbackId)((byte)EFeedbackId.FrontWingBroken + (byte)i), MyDriverIndex);
+                        RaceManager.Commentary.PlayFeedback(k_breakdownFeedback[i], MyDriverIndex);
                     }
                     break;
                 }

@@ -325,7 +325,7 @@ public class AITrack : MonoBehaviour
     /// This uses i and i+1. Past the last point it wraps to 0 when looping. Otherwise it reuses the
     /// previous segment's direction. The pit argument is not read.
     /// </summary>
-    public Vector3 GetPointDir(int i, bool pit, bool looping)
+    public Vector3 GetPointDir(int i, bool pit = true, bool looping = false)
     {
         if (TrackPoints.Count < 2)
             return new Vector3(0f, 0f, 1f);
@@ -887,7 +887,7 @@ public class AITrack : MonoBehaviour
         return true;
     }
 
-    public bool IsSpanWithinRangeOf(int spanIndex, AITrackPoint trackPoint, int inclusiveRange)
+    public bool IsSpanWithinRangeOf(int spanIndex, AITrackPoint trackPoint, int inclusiveRange = 1)
     {
         var firstSpanIndex = trackPoint.FirstSpan;
         var delta = Mathf.Abs(firstSpanIndex - spanIndex);
@@ -1485,7 +1485,7 @@ public class AITrack : MonoBehaviour
                 }
                 else if (timeToRainChange < remainingWorseCaseRaceTime)
                 {
-                    RaceManager.Commentary.PlayCommentary(ECommentId.Weather_FirstLap_RainComing, RaceManager.TrackData.GrandPrixName, RaceManager.PercentageChanceOfRain.ToString("0"));
+                    RaceManager.Commentary.PlayCommentary(ECommentId.Weather_FirstLap_RainPredicted, RaceManager.TrackData.GrandPrixName, RaceManager.PercentageChanceOfRain.ToString("0"));
                 }
                 else
                 {

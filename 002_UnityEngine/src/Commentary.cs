@@ -134,12 +134,6 @@ public class Commentary : MonoBehaviour
 		}
 	}
 	
-	/// <summary>
-	/// Only these feedback ids may still appear during the final lap. Every other id is suppressed
-	/// there.
-	/// </summary>
-	private static List<EFeedbackId> playOnFinalLap = new List<EFeedbackId>() { EFeedbackId.FinalLap, EFeedbackId.TimeTrial, EFeedbackId.ColdTyres, EFeedbackId.OpenFrontWing, EFeedbackId.CarStopped, EFeedbackId.RecommendPit };
-
 	public List<DriverFeedback> Feedback = new List<DriverFeedback>();
 	public List<CommentaryComment> Comments = new List<CommentaryComment>();
 
@@ -158,7 +152,7 @@ public class Commentary : MonoBehaviour
 
 #region feedback
 
-	public bool PlayFeedback(EFeedbackId feedbackId, int driverIndex)
+	public bool PlayFeedback(EFeedbackId feedbackId, int driverIndex = 0)
 	{
 		if (!CanPlayFeedback(feedbackId, driverIndex))
 		{
@@ -201,7 +195,8 @@ public class Commentary : MonoBehaviour
 			return false;
 		}
 
-		if (RaceManager.IsFinalLap && !playOnFinalLap.Contains(feedbackId))
+		// No feedback plays during the final lap.
+		if (RaceManager.IsFinalLap)
 		{
 			return false;
 		}
@@ -305,7 +300,7 @@ public class Commentary : MonoBehaviour
 	/// <summary>
 	/// Start a new commentary instance
 	/// </summary>
-	public void PlayCommentary(ECommentId commentId, string contextString, string contextString2 = null, string contextString3 = null, string contextString4 = null)
+	public void PlayCommentary(ECommentId commentId, string contextString = null, string contextString2 = null, string contextString3 = null, string contextString4 = null)
 	{
 		if (RaceManager.GetRaceMode() != RaceManager.F1RaceMode.RealTime)
 		{

@@ -1,16 +1,51 @@
 using UnityEngine;
 using ZalnoviaEngine;
 
-//This numbers mean "we can restore to this FTUE stage"
-public enum FTUEStep {
-	PracticeRace_AfterInitialPitStop = 100
-	, PracticeRace_AfterFirstCornerTyreChange = 150
-	, PracticeRace_DrivingInPitLane = 200
-	, PracticeRace_WaitingForPitLaneProgress = 300
-	, QualifyingRace_EnterPit = 500
-	, QualifyingRace_GoingSix = 510
-	, QualifyingRace_Grandstands = 600
-	, Ended = 1000
+/// <summary>
+/// The steps are spaced apart so new steps can be inserted without renumbering. Intro is implicitly
+/// 0 and Ended is the highest value at 1000.
+/// </summary>
+public enum FTUEStep
+{
+    Intro,
+    Qualify_Loading = 7,
+    Qualify_Intro = 10,
+    Qualify_Setup = 20,
+    Qualify_PickTyres = 40,
+    Qualify_MechanicsIntro = 50,
+    Qualify_MechanicBars = 60,
+    Qualify_Aerodynamics = 70,
+    Qualify_Gearing = 80,
+    Qualify_SendOut = 90,
+    Qualify_WatchLap = 100,
+    Qualify_NowOtherDriver = 110,
+    Qualify_SetUpOtherDriver = 120,
+    Qualify_Standings = 130,
+    Race_Begin = 200,
+    Race_FuelInfo = 205,
+    Race_SpeedControls = 210,
+    Race_WaitForSwitchDrivers = 220,
+    Race_SwitchDrivers = 240,
+    Race_WaitForCameraRotate = 250,
+    Race_CameraRotate = 255,
+    Race_WaitForCameraToggle = 256,
+    Race_CameraToggle = 257,
+    Race_WaitForTyresToWearDown = 260,
+    Race_TyreWear = 270,
+    Race_PitStopBtn = 280,
+    Race_SwapTyres = 290,
+    Race_DriverPitting = 300,
+    Race_NormalPlay = 310,
+    Race_CompleteFireworks = 400,
+    NewRace_RaceBtn = 500,
+    NewRace_1v1 = 510,
+    NewRace_NextSeries = 520,
+    NewRace_Series1 = 530,
+    NewRace_Matchmaking = 540,
+    NewRace_Loading = 550,
+    NewRace_Rival = 610,
+    NewRace_BeatRival = 620,
+    Ended = 1000
 }
 
 public class FTUEConfiguration : ScriptableObject {
@@ -77,12 +112,13 @@ public class FTUEConfiguration : ScriptableObject {
 	}
     
 	/// <summary>
-	/// Anything before qualifying restarts from the first step. Otherwise it steps back until it
-	/// reaches a step marked resumable. The step reached is not saved here.
+	/// Anything before the new-race steps (the tutorial qualifying and race) restarts from the first
+	/// step. Otherwise it steps back until it reaches a step marked resumable. The step reached is not
+	/// saved here.
 	/// </summary>
 	public static void Resume()
 	{
-		if(CurrentFTUEStep() < FTUEStep.QualifyingRace_EnterPit)
+		if(CurrentFTUEStep() < FTUEStep.NewRace_RaceBtn)
 		{
 			Restart();
 			return;
@@ -218,7 +254,7 @@ public class FTUEConfiguration : ScriptableObject {
 	}
     
 	public static bool IsFTUEInPracticeRace() {
-		// 400 sits between the last practice step (300) and the first qualifying step (500).
+		// Steps below Race_CompleteFireworks (400) are the tutorial qualifying and practice race.
 		return ZalnoviaSaveManager<Save>.Current.m_ftueStep < 400;
 	}
     
@@ -229,7 +265,7 @@ public class FTUEConfiguration : ScriptableObject {
 		FTUEStep [] enumArray = ((FTUEStep[])System.Enum.GetValues (typeof(FTUEStep)));
 		int shiftedIndex = System.Array.IndexOf (enumArray, currentStep) - 1;
 		// A value that is not a defined step gives index -1, or -2 after the shift. That falls
-		// back to the first enum value, PracticeRace_AfterInitialPitStop, not to m_firstStep.
+		// back to the first enum value, Intro, not to m_firstStep.
 		FTUEStep newIteration = enumArray.Length == shiftedIndex || shiftedIndex < 0 ? enumArray[0] : enumArray[shiftedIndex];
 		ZalnoviaSaveManager<Save>.Current.m_ftueStep = (int)newIteration;
 	}

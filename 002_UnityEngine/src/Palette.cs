@@ -1,7 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// Color and sprite lookups for vouchers, cards and tyres, shared through a single asset instance.
+/// Color and sprite lookups for vouchers, cards, tyres, teams, crates, currencies and weather, shared
+/// through a single asset instance.
 /// </summary>
 [CreateAssetMenu(fileName = "Palette", menuName = "Zalnovia/Palette", order = 0)]
 public class Palette : SingletonScriptableObject<Palette>
@@ -30,18 +31,66 @@ public class Palette : SingletonScriptableObject<Palette>
     [SerializeField] private Color tyreSoftColor = Color.white;
     [SerializeField] private Color tyreHardColor = Color.white;
     [SerializeField] private Color tyreWetColor = Color.white;
-    [SerializeField] private Color tyreDryColor = Color.white;
 
     [SerializeField] private Sprite tyreSoftSprite = null;
     [SerializeField] private Sprite tyreHardSprite = null;
     [SerializeField] private Sprite tyreWetSprite = null;
-    [SerializeField] private Sprite tyreDryUsedSprite = null;
-    [SerializeField] private Sprite tyreDryNewSprite = null;
-    [SerializeField] private Sprite tyreDryUsedIconSprite = null;
-    [SerializeField] private Sprite tyreDryNewIconSprite = null;
     [SerializeField] private Sprite DryTyreLap = null;
     [SerializeField] private Sprite WetTyreLap = null;
-    [SerializeField] private Sprite UsedTyreLap = null;
+
+    [Header("Teams")]
+    public Color SafetyCar = Color.white;
+    /// <summary>
+    /// Indexed by the Team enum value, so it needs one colour per team.
+    /// </summary>
+    public Color[] TeamColors;
+    [Tooltip("Rank sprites, element 0 = first place")]
+    [SerializeField] private Sprite[] rankSprites;
+    [Tooltip("Rank sprites for the selected player car, element 0 = first place")]
+    [SerializeField] private Sprite[] friendlyRankSprites;
+
+    [Header("Card Frames")]
+    public Sprite StarterCardImage;
+    public Sprite CommonCardImage;
+    public Sprite RareCardImage;
+    public Sprite EpicCardImage;
+    [Tooltip("Indexed by CarComponentType")]
+    [SerializeField] private Sprite[] componentImages;
+
+    [Header("Card Comparison")]
+    public Color CompareDeltaPositive = Color.green;
+    public Color CompareDeltaNegative = Color.red;
+
+    [Header("Currencies")]
+    public Color SoftCurrency = Color.white;
+    public Color PremiumCurrency = Color.white;
+    public Sprite SoftCurrencyImage;
+    public Sprite PremiumCurrencyImage;
+    public Color GainResourceColor = Color.green;
+    public Color LoseResourceColor = Color.red;
+
+    [Header("Crates")]
+    [Tooltip("Indexed by CrateType")]
+    [SerializeField] private Color[] crateColors;
+    [Tooltip("Indexed by CrateType")]
+    [SerializeField] private Sprite[] crateOpenSprites;
+    [Tooltip("Indexed by CrateType")]
+    [SerializeField] private Sprite[] crateClosedSprites;
+
+    [Header("Weather")]
+    [Tooltip("Indexed by WeatherType, Sunny first")]
+    [SerializeField] private Sprite[] weatherIcons;
+
+    public Color SoftTyres => tyreSoftColor;
+    public Color HardTyres => tyreHardColor;
+    public Color WetTyres => tyreWetColor;
+
+    public Sprite GetRankSprite(int rankIndex, bool friendly) => friendly ? friendlyRankSprites[rankIndex] : rankSprites[rankIndex];
+    public Sprite ComponentImage(CarComponentType type) => componentImages[(int)type];
+    public Color Crate(CrateType type) => crateColors[(int)type];
+    public Sprite CrateIconOpen(CrateType type) => crateOpenSprites[(int)type];
+    public Sprite CrateIconClosed(CrateType type) => crateClosedSprites[(int)type];
+    public Sprite WeatherIcon(WeatherType type) => weatherIcons[(int)type];
 
     /// <summary>
     /// Matches the exact rarity strings, case-sensitive; any other value, including null, falls
@@ -91,6 +140,24 @@ public class Palette : SingletonScriptableObject<Palette>
         return Color.white;
     }
 
+    /// <summary>
+    /// The rarity names match the strings CardRarity(string) reads.
+    /// </summary>
+    public Color CardRarity(Rarity rarity) => CardRarity(rarity.ToString());
+
+    public Sprite CardRarityImage(Rarity rarity)
+    {
+        switch (rarity)
+        {
+            case Rarity.Rare:
+                return RareCardImage;
+            case Rarity.Epic:
+                return EpicCardImage;
+        }
+
+        return CommonCardImage;
+    }
+
     public Color TyreColor(ETyreType type)
     {
         switch (type)
@@ -103,11 +170,6 @@ public class Palette : SingletonScriptableObject<Palette>
 
             case ETyreType.Wet:
                 return tyreWetColor;
-
-            // Both dry variants share one colour; only their sprites differ.
-            case ETyreType.DryUsed:
-            case ETyreType.DryNew:
-                return tyreDryColor;
         }
 
         return Color.white;
@@ -123,10 +185,6 @@ public class Palette : SingletonScriptableObject<Palette>
                 return tyreHardSprite;
             case ETyreType.Wet:
                 return tyreWetSprite;
-            case ETyreType.DryUsed:
-                return tyreDryUsedSprite;
-            case ETyreType.DryNew:
-                return tyreDryNewSprite;
         }
 
         // Unlisted types such as None get the soft sprite rather than null, so an image never goes
@@ -135,35 +193,14 @@ public class Palette : SingletonScriptableObject<Palette>
     }
 
     /// <summary>
-    /// Only dry tyres have icons; every other type returns null, so callers must handle a missing
-    /// sprite.
-    /// </summary>
-    public Sprite TyressIconSprite(ETyreType type)
-    {
-        switch(type)
-        {
-            case ETyreType.DryNew:
-                return tyreDryNewIconSprite;
-            case ETyreType.DryUsed:
-                return tyreDryUsedIconSprite;
-        }
-
-        return null;
-    }
-
-    /// <summary>
-    /// The default label sits on the DryNew case, so Soft, Hard and None all get the dry reference
-    /// lap sprite.
+    /// Wet tyres get the wet reference lap sprite; every other type gets the dry one.
     /// </summary>
     public Sprite TyreReferanceLap(ETyreType type)
     {
         switch (type)
         {
             default:
-            case ETyreType.DryNew:
                 return DryTyreLap;
-            case ETyreType.DryUsed:
-                return UsedTyreLap;
             case ETyreType.Wet:
                 return WetTyreLap;
         }

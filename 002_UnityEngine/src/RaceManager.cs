@@ -1021,7 +1021,7 @@ public class RaceManager : MonoBehaviour
                                 // The time is formatted as minutes:seconds.hundredths. For
                                 // example, 83.456 gives "1:23.45", with the hundredths truncated.
                                 string lapTime = string.Format("{0}:{1:00}.{2:00}", seconds / 60, seconds % 60, (int)((m_raceBestLapTime - Mathf.Floor(m_raceBestLapTime)) * 100f));
-                                m_commentary.PlayCommentary(ECommentId.FastestLap, car.DriverName, car.RaceRankString, (car.CurrentLap - 1).ToString(), lapTime);
+                                m_commentary.PlayCommentary(ECommentId.NewBestLap, car.DriverName, car.RaceRankString, (car.CurrentLap - 1).ToString(), lapTime);
                         }
                 }
         }

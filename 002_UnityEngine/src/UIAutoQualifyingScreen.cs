@@ -102,7 +102,7 @@ public class UIAutoQualifyingScreen : ZalnoviaScreenBase
         base.Open();
 
         // Check if we are in FTUE.
-        if (FTUEConfiguration.CurrentFTUEStep() < FTUEStep.Final)
+        if (FTUEConfiguration.CurrentFTUEStep() < FTUEStep.Ended)
         {
             FTUEConfiguration.OpenOverlays();
         }
@@ -604,14 +604,14 @@ public class UIAutoQualifyingScreen : ZalnoviaScreenBase
     {
         float trackDistance = car.Track.TrackDistance;
 
-        // range Conserved:SoftTyres
-        float lowMode0 = car.GetTyreRangeMeters(ETyreType.Soft, EEngineMode.Conserved);
+        // range Low:SoftTyres
+        float lowMode0 = car.GetTyreRangeMeters(ETyreType.Soft, EEngineMode.Low);
         float overtakeMode0 = car.GetTyreRangeMeters(ETyreType.Soft, EEngineMode.Overtake);
-        // range Conserved:HardTyres
-        float lowMode1 = car.GetTyreRangeMeters(ETyreType.Hard, EEngineMode.Conserved);
+        // range Low:HardTyres
+        float lowMode1 = car.GetTyreRangeMeters(ETyreType.Hard, EEngineMode.Low);
         float overtakeMode1 = car.GetTyreRangeMeters(ETyreType.Hard, EEngineMode.Overtake);
-        // range Conserved:Wet
-        float lowMode2 = car.GetTyreRangeMeters(ETyreType.Wet, EEngineMode.Conserved);
+        // range Low:Wet
+        float lowMode2 = car.GetTyreRangeMeters(ETyreType.Wet, EEngineMode.Low);
         float overtakeMode2 = car.GetTyreRangeMeters(ETyreType.Wet, EEngineMode.Overtake);
 
         ShowTyreRange(m_durabilitySoft, lowMode0, overtakeMode0, trackDistance);
@@ -676,6 +676,6 @@ public class UIAutoQualifyingScreen : ZalnoviaScreenBase
         data.Driver2.LapTime = car1.LastLapTime;
         data.Driver2.TyreType = car1.CurrentTyres;
 
-        NetworkPlayer.LocalPlayer.CallCmdSetQualifyData(data);
+        NetworkPlayer.LocalPlayer.CmdSetQualifyData(data);
     }
 }

@@ -158,7 +158,7 @@ public class UIButtonSpawner : MonoBehaviour {
 		// label text is kept.
 		if(!string.IsNullOrEmpty(m_text)) {
 			text = m_text;
-		} else if(LocalisationKey.Value != LocalisationKeys.NULL) {
+		} else if(LocalisationKey.Value != LocalisationKeys.None) {
 			text = ZalnoviaCore.Localise(LocalisationKey.Value);
 		}
 

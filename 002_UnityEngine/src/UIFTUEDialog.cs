@@ -65,14 +65,14 @@ public class UIFTUEDialog : MonoBehaviour
     }
 
     /// <summary>
-    /// Entries set to NONE are dropped before the first line appears.
+    /// Entries set to None are dropped before the first line appears.
     /// </summary>
     void Start()
     {
         var newTexts = new List<LocalisationKeysClass>();
         foreach (var text in this.Texts)
         {
-            if (text.Value != LocalisationKeys.NONE)
+            if (text.Value != LocalisationKeys.None)
             {
                 newTexts.Add(text);
             }

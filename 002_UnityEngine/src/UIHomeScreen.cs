@@ -190,7 +190,7 @@ public class UIHomeScreen : ZalnoviaScreenBase
             var ts = System.TimeSpan.FromSeconds(14400d);
 
             string payload = m_noFreeCratePopup.FormatContent(ts.Hours.ToString());
-            UIYesNoPopup.Show(payload);
+            UIYesNoPopup.ShowConfirmWithImage(m_noFreeCratePopup.Title, payload, m_noFreeCratePopup.Image);
         }
     }
 

@@ -116,11 +116,11 @@ public class UIPitControls : MonoBehaviour
     private void UpdateTyresState(AICar car)
     {
         float currentRangeMeters = car.Track.TrackDistance;
-        float SoftRangeMeters = car.GetTyreRangeMeters(ETyreType.Soft, EEngineMode.Balanced);
+        float SoftRangeMeters = car.GetTyreRangeMeters(ETyreType.Soft, EEngineMode.Neutral);
         float SoftOvertakeRangeMeters = car.GetTyreRangeMeters(ETyreType.Soft, EEngineMode.Overtake);
-        float HardRangeMeters = car.GetTyreRangeMeters(ETyreType.Hard, EEngineMode.Balanced);
+        float HardRangeMeters = car.GetTyreRangeMeters(ETyreType.Hard, EEngineMode.Neutral);
         float HardOvertakeRangeMeters = car.GetTyreRangeMeters(ETyreType.Hard, EEngineMode.Overtake);
-        float WetRangeMeters = car.GetTyreRangeMeters(ETyreType.Wet, EEngineMode.Balanced);
+        float WetRangeMeters = car.GetTyreRangeMeters(ETyreType.Wet, EEngineMode.Neutral);
         float WetOvertakeRangeMeters = car.GetTyreRangeMeters(ETyreType.Wet, EEngineMode.Overtake);
 
         ShowTyreRange(m_durabilitySoft, SoftRangeMeters, SoftOvertakeRangeMeters, currentRangeMeters);

@@ -50,9 +50,9 @@ public class UIQualifyingScreen : ZalnoviaScreenBase
                 }
             }
 
-            // Up to the first run, the tutorial only switches driver and advances, without opening
-            // the send-out screen.
-            if (FTUEConfiguration.CurrentFTUEStep() <= FTUEStep.Qualify_RunQ1)
+            // At the tutorial's driver-choice steps (up to the second driver's turn), a tap only
+            // switches driver and advances; the next step opens the send-out screen.
+            if (FTUEConfiguration.CurrentFTUEStep() <= FTUEStep.Qualify_NowOtherDriver)
             {
                 EventRouter.Global.RouteEvent(MultiplayerEventCode.SwitchDriver, driver);
                 FTUEConfiguration.Next();
@@ -105,7 +105,7 @@ public class UIQualifyingScreen : ZalnoviaScreenBase
     {
         base.Open();
 
-        if (FTUEConfiguration.CurrentFTUEStep() < FTUEStep.Qualify_FirstLap)
+        if (FTUEConfiguration.CurrentFTUEStep() < FTUEStep.Qualify_NowOtherDriver)
         {
             FTUEConfiguration.OpenOverlays();
             ToggleStandings(false);

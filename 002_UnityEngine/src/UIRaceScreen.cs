@@ -359,8 +359,8 @@ public class UIRaceScreen : ZalnoviaScreenBase
         if (FTUEConfiguration.IsFTUEInProgress())
         {
             // During the FTUE the race end advances the tutorial instead of leaving the screen.
-            // The guard keeps Next from being called past END.
-            if (FTUEConfiguration.CurrentFTUEStep() < FTUEStep.END) FTUEConfiguration.Next();
+            // The guard keeps Next from being called past Ended.
+            if (FTUEConfiguration.CurrentFTUEStep() < FTUEStep.Ended) FTUEConfiguration.Next();
         }
         else
         {

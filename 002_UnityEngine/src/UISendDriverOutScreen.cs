@@ -146,16 +146,16 @@ public class UISendDriverOutScreen : ZalnoviaScreenBase
 	void UpdateTyresState(AICar car)
 	{
 		float distance = car.Track.TrackDistance;
-		// Attack mode wears tyres fastest, so it gives the short end of the lap range. Conserve
+		// Overtake mode wears tyres fastest, so it gives the short end of the lap range. Low
 		// gives the long end.
-		float softOvertakeMeters = car.GetTyreRangeMeters(ETyreType.Soft, EEngineMode.Attack);
-		float softLowestPerfMeters = car.GetTyreRangeMeters(ETyreType.Soft, EEngineMode.Conserve);
+		float softOvertakeMeters = car.GetTyreRangeMeters(ETyreType.Soft, EEngineMode.Overtake);
+		float softLowestPerfMeters = car.GetTyreRangeMeters(ETyreType.Soft, EEngineMode.Low);
 		
-		float hardOvertakeMeters = car.GetTyreRangeMeters(ETyreType.Hard, EEngineMode.Attack);
-		float hardLowestPerfMeters = car.GetTyreRangeMeters(ETyreType.Hard, EEngineMode.Conserve);
+		float hardOvertakeMeters = car.GetTyreRangeMeters(ETyreType.Hard, EEngineMode.Overtake);
+		float hardLowestPerfMeters = car.GetTyreRangeMeters(ETyreType.Hard, EEngineMode.Low);
 		
-		float wetOvertakeMeters = car.GetTyreRangeMeters(ETyreType.Wet, EEngineMode.Attack);
-		float wetLowestPerfMeters = car.GetTyreRangeMeters(ETyreType.Wet, EEngineMode.Conserve);
+		float wetOvertakeMeters = car.GetTyreRangeMeters(ETyreType.Wet, EEngineMode.Overtake);
+		float wetLowestPerfMeters = car.GetTyreRangeMeters(ETyreType.Wet, EEngineMode.Low);
 		
 		ShowTyeRange(m_durabilitySoft, softLowestPerfMeters, softOvertakeMeters, distance);
 		ShowTyeRange(m_durabilityHard, hardLowestPerfMeters, hardOvertakeMeters, distance);
@@ -315,11 +315,11 @@ public class UISendDriverOutScreen : ZalnoviaScreenBase
 			RaceManager.StartQualify();
 		}
 		
-		RaceManager.Qualify(m_driver, m_tyres, EAerodynamics.N25, m_aerodynamics.value, EGearing.N25, m_gearing.value);
+		RaceManager.Qualify(m_driver, m_tyres, EAerodynamics.Manual, m_aerodynamics.value, EGearing.Manual, m_gearing.value);
 		
-		// Until the tutorial reaches the first gap display, it drives the flow, so this screen
+		// Until the tutorial reaches the standings step, it drives the flow, so this screen
 		// does not navigate itself.
-		if(FTUEConfiguration.CurrentFTUEStep() < FTUEStep.Qualify_ShowGap1)
+		if(FTUEConfiguration.CurrentFTUEStep() < FTUEStep.Qualify_Standings)
 		{
 			FTUEConfiguration.Next();	
 		}
@@ -331,8 +331,8 @@ public class UISendDriverOutScreen : ZalnoviaScreenBase
 	
 	public void ClickCancel()
 	{
-		// Cancel is blocked until the tutorial reaches the first gap display.
-		if(FTUEConfiguration.CurrentFTUEStep() < FTUEStep.Qualify_ShowGap1)
+		// Cancel is blocked until the tutorial reaches the standings step.
+		if(FTUEConfiguration.CurrentFTUEStep() < FTUEStep.Qualify_Standings)
 			return;
 		
 		EventRouter.Global.RouteEvent(ZalnoviaUIEventCode.GoToScreen, ScreenNames.QualifyingScreen);

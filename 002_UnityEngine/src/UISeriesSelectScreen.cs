@@ -102,8 +102,8 @@ public class UISeriesSelectScreen : ZalnoviaScreenBase
 				{
 					FTUEConfiguration.Next();
 				}
-				// if step is post qualify race tutorial then go to matchmaking
-				else if(FTUEConfiguration.CurrentFTUEStep() > FTUEStep.PostQualify_ReadTutorial)
+				// past the series step of the tutorial, go to matchmaking
+				else if(FTUEConfiguration.CurrentFTUEStep() > FTUEStep.NewRace_Series1)
 				{
 					tryGoToMatchmaking();
 				}

@@ -150,7 +150,7 @@ public class UIYesNoPopup : ZalnoviaScreenBase
             }
 
             // The steps run in order: the caller's action, then screen navigation, then the
-            // follow-up popup. A NULL name skips its step.
+            // follow-up popup. A NULL screen or a None popup skips its step.
             Action buttonCallback   = () =>
             {
                 if (onYes != null)
@@ -163,7 +163,7 @@ public class UIYesNoPopup : ZalnoviaScreenBase
                     EventRouter.Global.RouteEvent(ZalnoviaUIEventCode.GoToScreen, settings.YesScreenToGoTo);
                 }
 
-                if (settings.YesPopupToShow != PopupNames.NULL)
+                if (settings.YesPopupToShow != PopupNames.None)
                 {
                     EventRouter.Global.RouteEvent(ZalnoviaUIEventCode.OpenPopup, settings.YesPopupToShow);
                 }        
@@ -192,7 +192,7 @@ public class UIYesNoPopup : ZalnoviaScreenBase
                     EventRouter.Global.RouteEvent(ZalnoviaUIEventCode.GoToScreen, settings.NoScreenToGoTo);
                 }
 
-                if (settings.NoPopupToShow != PopupNames.NULL)
+                if (settings.NoPopupToShow != PopupNames.None)
                 {
                     EventRouter.Global.RouteEvent(ZalnoviaUIEventCode.OpenPopup, settings.NoPopupToShow);
                 }

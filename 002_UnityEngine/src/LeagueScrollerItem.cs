@@ -2,8 +2,9 @@ using UnityEngine;
 using TMPro;
 using UnityEngine.UI;
 
-public class LeaderboardScrollerItem : ZalnoviaScrollerItem
+public class LeagueScrollerItem : ZalnoviaScrollerItem
 {
+    [SerializeField] Leaderboard m_leaderboard;
     [SerializeField] ZalnoviaText m_playerName;
     [SerializeField] ZalnoviaText m_reward;
     [SerializeField] ZalnoviaImage m_bgd;
@@ -13,11 +14,22 @@ public class LeaderboardScrollerItem : ZalnoviaScrollerItem
     protected override void OnIndexChanged(int index)
     {
         base.OnIndexChanged(index);
+        DisplayLeaderboardRow(index);
+    }
 
-        // Row 5 is shown as the local player, highlighted.
-        if (index == 5)
+    /// <summary>
+    /// Shows the leaderboard entry at this 0-based index: rank, name and gold.
+    /// </summary>
+    public void DisplayLeaderboardRow(int index)
+    {
+        var entry = m_leaderboard.GetEntry(index);
+        this.m_itemText.text = (index + 1).ToString();
+        this.m_playerName.text = entry.m_playerName;
+        this.m_reward.text = entry.m_gold.ToString("N0");
+
+        // The local player's row is highlighted.
+        if (entry.m_isPlayer)
         {
-            this.m_playerName.text = ZalnoviaSaveManager<Save>.Current.m_playerName;
             this.m_playerName.color = normalColor;
             this.m_reward.color = normalColor;
             this.m_itemText.color = normalColor;
@@ -25,22 +37,10 @@ public class LeaderboardScrollerItem : ZalnoviaScrollerItem
         }
         else
         {
-            this.m_playerName.text = "Other player";
             this.m_playerName.color = Color.white;
             this.m_reward.color = Color.white;
             this.m_itemText.color = Color.white;
             this.m_bgd.color = normalColor;
-        }
-
-        // Only the first ten rows show a reward.
-        if (index < 10)
-        {
-            this.m_reward.text = "50,000";
-            m_reward.gameObject.SetActive(true);
-        }
-        else
-        {
-            m_reward.gameObject.SetActive(false);
         }
     }
 }

@@ -1,0 +1,212 @@
+// The host's part (Unity's player): loads a prefab from Resources (Boot, or the name given), runs
+// frames and takes typed commands, printing the open screen, popups and overlays after each.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+static class Program
+{
+    static int Main(string[] args)
+    {
+        CultureInfo.DefaultThreadCurrentCulture = CultureInfo.InvariantCulture;
+        string prefab = args.Length > 0 ? args[0] : "Boot";
+        GameObject boot = Resources.Load<GameObject>(prefab);
+        if (boot == null)
+        {
+            Console.Error.WriteLine("No prefab " + prefab);
+            return 1;
+        }
+        UnityEngine.Object.Instantiate(boot);
+        EngineLoop.Run(3);
+        Show();
+
+        string line;
+        while ((line = Console.ReadLine()) != null)
+        {
+            string[] words = line.Trim().Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
+            if (words.Length == 0)
+            {
+                continue;
+            }
+            Console.WriteLine("> " + line.Trim());
+            switch (words[0])
+            {
+                case "quit":
+                    return 0;
+                case "tap":
+                    Tap(Rest(line));
+                    break;
+                case "type":
+                    TypeText(words[1], words.Length > 2 ? words[2] : "");
+                    break;
+                case "wait":
+                    EngineLoop.RunSeconds(float.Parse(words[1], CultureInfo.InvariantCulture));
+                    break;
+                case "call":
+                    Call(words[1], words[2]);
+                    break;
+                case "focus":
+                    EngineLoop.SendApplicationFocus(words[1] == "on");
+                    break;
+                case "show":
+                    break;
+                default:
+                    Console.WriteLine("Unknown command " + words[0]);
+                    break;
+            }
+            EngineLoop.Run(2);
+            Show();
+        }
+        return 0;
+    }
+
+    static string Rest(string line)
+    {
+        return line.Trim().Split(' ', 2)[1];
+    }
+
+    /// <summary>
+    /// Popups first, then the screen, its overlays and the rest of the scene: the first active object
+    /// with that name (or path) wins.
+    /// </summary>
+    static GameObject Find(string name)
+    {
+        IEnumerable<GameObject> roots = Screens().Select(s => s.Item2.gameObject).Concat(EngineLoop.RootObjects());
+        foreach (GameObject root in roots)
+        {
+            Transform found = root.name == name ? root.transform : FindIn(root.transform, name);
+            if (found != null)
+            {
+                return found.gameObject;
+            }
+        }
+        Console.WriteLine("Nothing active is called " + name);
+        return null;
+    }
+
+    static Transform FindIn(Transform parent, string name)
+    {
+        Transform found = parent.Find(name);
+        if (found != null && found.gameObject.activeInHierarchy)
+        {
+            return found;
+        }
+        foreach (Transform child in parent)
+        {
+            found = child.gameObject.activeInHierarchy ? FindIn(child, name) : null;
+            if (found != null)
+            {
+                return found;
+            }
+        }
+        return null;
+    }
+
+    static void Tap(string name)
+    {
+        GameObject go = Find(name);
+        IPointerClickHandler handler = go?.GetComponents<IPointerClickHandler>().FirstOrDefault(h => ((Behaviour)h).isActiveAndEnabled);
+        if (handler == null)
+        {
+            Console.WriteLine(go == null ? "" : name + " has nothing to tap");
+            return;
+        }
+        handler.OnPointerClick(new PointerEventData(EventSystem.current));
+    }
+
+    static void TypeText(string name, string text)
+    {
+        InputField field = Find(name)?.GetComponent<InputField>();
+        if (field == null)
+        {
+            Console.WriteLine(name + " is no input field");
+            return;
+        }
+        field.text = text;
+        field.onEndEdit.Invoke(text);
+    }
+
+    static void Call(string name, string method)
+    {
+        GameObject go = Find(name);
+        foreach (Component c in go?.GetComponents<Component>() ?? new Component[0])
+        {
+            MethodInfo m = c.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public, null, Type.EmptyTypes, null);
+            if (m != null)
+            {
+                object result = m.Invoke(c, null);
+                if (m.ReturnType != typeof(void))
+                {
+                    Console.WriteLine(method + " returned " + result);
+                }
+                return;
+            }
+        }
+        Console.WriteLine(name + " has no method " + method);
+    }
+
+    /// <summary>
+    /// The open popups (top first), the screen and the overlays, as (kind, screen) pairs.
+    /// </summary>
+    static IEnumerable<(string, ZalnoviaScreenBase)> Screens()
+    {
+        if (ZalnoviaScreenManager.Instance == null)
+        {
+            yield break;
+        }
+        foreach (ZalnoviaScreenBase popup in ZalnoviaScreenManager.OpenPopups.Reverse())
+        {
+            yield return ("Popup", popup);
+        }
+        if (ZalnoviaScreenManager.CurrentScreen != null)
+        {
+            yield return ("Screen", ZalnoviaScreenManager.CurrentScreen);
+        }
+        foreach (ZalnoviaScreenBase overlay in ZalnoviaScreenManager.OpenOverlays)
+        {
+            yield return ("Overlay", overlay);
+        }
+    }
+
+    static void Show()
+    {
+        foreach ((string kind, ZalnoviaScreenBase screen) in Screens())
+        {
+            Console.WriteLine(kind + ": " + screen.name.Replace("(Clone)", ""));
+            Print(screen.transform, "  ");
+        }
+    }
+
+    /// <summary>
+    /// The visible texts and the buttons and toggles that can be tapped.
+    /// </summary>
+    static void Print(Transform t, string indent)
+    {
+        foreach (Transform child in t)
+        {
+            if (!child.gameObject.activeInHierarchy)
+            {
+                continue;
+            }
+            Text text = child.GetComponent<Text>();
+            TMPro.TMP_Text tmp = child.GetComponent<TMPro.TMP_Text>();
+            string content = text != null && text.enabled ? text.text : tmp != null && tmp.enabled ? tmp.text : null;
+            Selectable tappable = child.GetComponent<Selectable>();
+            if (!string.IsNullOrEmpty(content))
+            {
+                Console.WriteLine(indent + child.name + ": " + content.Replace("\n", " | "));
+            }
+            if (tappable != null && (tappable is Button || tappable is Toggle))
+            {
+                string state = tappable is Toggle toggle ? (toggle.isOn ? " on" : " off") : "";
+                Console.WriteLine(indent + "[" + child.name + "]" + state + (tappable.interactable ? "" : " (disabled)"));
+            }
+            Print(child, indent);
+        }
+    }
+}

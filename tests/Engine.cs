@@ -1,0 +1,34 @@
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// Each test starts from an empty scene and an empty data folder, as a fresh install would.
+/// </summary>
+public abstract class EngineTest : IDisposable
+{
+    protected readonly string m_dataPath = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
+
+    protected EngineTest()
+    {
+        Environment.SetEnvironmentVariable("GAME_DATA_PATH", m_dataPath);
+        EngineLoop.Reset();
+    }
+
+    public void Dispose()
+    {
+        EngineLoop.Reset();
+        if (Directory.Exists(m_dataPath))
+        {
+            Directory.Delete(m_dataPath, true);
+        }
+    }
+
+    protected static GameObject Spawn(string prefab)
+    {
+        return UnityEngine.Object.Instantiate(Resources.Load<GameObject>(prefab));
+    }
+}
