@@ -5,6 +5,8 @@
 // - A prefab: {"name": "HomeScreen", "active": true, "components": [{"type": "UIHomeScreen", "fields": {...}}],
 //   "children": [ <prefab objects of the same form> ]}. A component "RectTransform" makes the object's
 //   transform a RectTransform; "Transform"/"RectTransform" fields set its position, scale and layout.
+//   A child {"prefab": "Cars/Car", "name": "Car 1", "components": [...]} is a copy of that prefab, and
+//   its components set fields of the copy's root components of those types (nested prefabs).
 // - An asset: {"type": "CardLibrary", "fields": {...}}: a ScriptableObject; it gets Awake and OnEnable
 //   once loaded. The same path always gives the same object.
 // - Fields follow Unity's rules (public or [SerializeField], not static, readonly or [NonSerialized]);
@@ -109,6 +111,7 @@ namespace UnityEngine
         class Document
         {
             public readonly Dictionary<string, GameObject> m_objects = new Dictionary<string, GameObject>();
+            public readonly HashSet<GameObject> m_prefabCopies = new HashSet<GameObject>();
         }
 
         internal static bool IsArt(Type type)
@@ -176,8 +179,8 @@ namespace UnityEngine
                 foreach (JObject comp in (node["components"] as JArray ?? new JArray()).Cast<JObject>())
                 {
                     Type type = FindType((string)comp["type"]);
-                    Component c = type == typeof(Transform) || type == typeof(RectTransform)
-                        ? entry.Value.transform
+                    Component c = type == typeof(Transform) || type == typeof(RectTransform) ? entry.Value.transform
+                        : doc.m_prefabCopies.Contains(entry.Value) ? entry.Value.GetComponent(type)
                         : entry.Value.m_components.Where(x => !(x is Transform)).ElementAt(i++);
                     Populate(c, comp["fields"] as JObject, doc);
                 }
@@ -197,8 +200,19 @@ namespace UnityEngine
 
         static GameObject CreateObject(JObject json, Transform parent, string path, Document doc, string defaultName)
         {
-            GameObject go = new GameObject((string)json["name"] ?? defaultName, true);
-            go.SetActiveSilently((bool?)json["active"] ?? true);
+            GameObject go;
+            if (json["prefab"] != null)
+            {
+                // A copy of another prefab; its listed components override fields of that copy.
+                go = Cloner.Copy(Resources.Load<GameObject>((string)json["prefab"]), out _);
+                go.name = (string)json["name"] ?? go.name;
+                doc.m_prefabCopies.Add(go);
+            }
+            else
+            {
+                go = new GameObject((string)json["name"] ?? defaultName, true);
+            }
+            go.SetActiveSilently((bool?)json["active"] ?? go.activeSelf);
             if (parent != null)
             {
                 go.transform.SetParent(parent, false);
@@ -206,6 +220,10 @@ namespace UnityEngine
             if (!doc.m_objects.ContainsKey(path))
             {
                 doc.m_objects[path] = go;
+            }
+            if (json["prefab"] != null)
+            {
+                return go;
             }
             foreach (JObject comp in (json["components"] as JArray ?? new JArray()).Cast<JObject>())
             {
@@ -432,16 +450,8 @@ namespace UnityEngine
                 return copy;
             }
             GameObject source = original is Component comp ? comp.gameObject : (GameObject)original;
-            Dictionary<Object, Object> map = new Dictionary<Object, Object>();
-            GameObject clone = CloneTree(source, map);
+            GameObject clone = Copy(source, out Dictionary<Object, Object> map);
             clone.name = source.name + "(Clone)";
-            foreach (KeyValuePair<Object, Object> pair in map.ToArray())
-            {
-                if (pair.Key is Component)
-                {
-                    CopyFields(pair.Key, pair.Value, map);
-                }
-            }
             Transform t = clone.transform;
             if (parent != null)
             {
@@ -467,6 +477,23 @@ namespace UnityEngine
             {
                 Lifecycle.ActiveChanged(go, false);
             }
+        }
+
+        /// <summary>
+        /// A copy that is not yet live (an asset's copy, as a prefab placed inside another document).
+        /// </summary>
+        internal static GameObject Copy(GameObject source, out Dictionary<Object, Object> map)
+        {
+            map = new Dictionary<Object, Object>();
+            GameObject clone = CloneTree(source, map);
+            foreach (KeyValuePair<Object, Object> pair in map.ToArray())
+            {
+                if (pair.Key is Component)
+                {
+                    CopyFields(pair.Key, pair.Value, map);
+                }
+            }
+            return clone;
         }
 
         static GameObject CloneTree(GameObject source, Dictionary<Object, Object> map)
