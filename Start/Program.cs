@@ -5,64 +5,91 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Reflection;
+using Soomla.Traceback;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
-static class Program
+/// <summary>
+/// The host's commands, one line each, as typed at the prompt.
+/// </summary>
+public static class Host
 {
-    static int Main(string[] args)
+    /// <summary>
+    /// Instantiates the start prefab and runs the first frames.
+    /// </summary>
+    public static bool Boot(string prefab)
     {
         CultureInfo.DefaultThreadCurrentCulture = CultureInfo.InvariantCulture;
-        string prefab = args.Length > 0 ? args[0] : "Boot";
         GameObject boot = Resources.Load<GameObject>(prefab);
         if (boot == null)
         {
             Console.Error.WriteLine("No prefab " + prefab);
-            return 1;
+            return false;
         }
         UnityEngine.Object.Instantiate(boot);
         EngineLoop.Run(3);
         Show();
+        return true;
+    }
 
-        string line;
-        while ((line = Console.ReadLine()) != null)
+    /// <summary>
+    /// Runs one command line, then a couple of frames, then prints the open views; false for quit.
+    /// </summary>
+    public static bool Execute(string line)
+    {
+        string[] words = line.Trim().Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
+        if (words.Length == 0)
         {
-            string[] words = line.Trim().Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
-            if (words.Length == 0)
-            {
-                continue;
-            }
-            Console.WriteLine("> " + line.Trim());
-            switch (words[0])
-            {
-                case "quit":
-                    return 0;
-                case "tap":
-                    Tap(Rest(line));
-                    break;
-                case "type":
-                    TypeText(words[1], words.Length > 2 ? words[2] : "");
-                    break;
-                case "wait":
-                    EngineLoop.RunSeconds(float.Parse(words[1], CultureInfo.InvariantCulture));
-                    break;
-                case "call":
-                    Call(words[1], words[2]);
-                    break;
-                case "focus":
-                    EngineLoop.SendApplicationFocus(words[1] == "on");
-                    break;
-                case "show":
-                    break;
-                default:
-                    Console.WriteLine("Unknown command " + words[0]);
-                    break;
-            }
-            EngineLoop.Run(2);
-            Show();
+            return true;
         }
-        return 0;
+        Console.WriteLine("> " + line.Trim());
+        switch (words[0])
+        {
+            case "quit":
+                return false;
+            case "tap":
+                Tap(Rest(line));
+                break;
+            case "type":
+                TypeText(words[1], words.Length > 2 ? words[2] : "");
+                break;
+            case "wait":
+                EngineLoop.RunSeconds(float.Parse(words[1], CultureInfo.InvariantCulture));
+                break;
+            case "call":
+                Call(words[1], words[2]);
+                break;
+            case "focus":
+                EngineLoop.SendApplicationFocus(words[1] == "on");
+                break;
+            case "integrations":
+                foreach (NativeTracebackIntegration integration in Integrations())
+                {
+                    Console.WriteLine(integration.GetIntegrationDisplayName() + " (" + integration.GetIntegrationName() + ") " + integration.GetIntegrationVersion()
+                        + "; iOS class '" + integration.GetiOSClassName() + "', Android class '" + integration.GetAndroidClassName()
+                        + "'; dependencies: " + string.Join(", ", integration.GetDependencies()));
+                }
+                break;
+            case "show":
+                break;
+            default:
+                Console.WriteLine("Unknown command " + words[0]);
+                break;
+        }
+        EngineLoop.Run(2);
+        Show();
+        return true;
+    }
+
+    /// <summary>
+    /// Every integration in the game's assembly, made through its private constructor as Soomla does.
+    /// </summary>
+    public static NativeTracebackIntegration[] Integrations()
+    {
+        return typeof(BootLoader).Assembly.GetTypes()
+            .Where(t => t.IsSubclassOf(typeof(NativeTracebackIntegration)) && !t.IsAbstract)
+            .Select(t => (NativeTracebackIntegration)Activator.CreateInstance(t, true)).ToArray();
     }
 
     static string Rest(string line)
@@ -173,7 +200,7 @@ static class Program
         }
     }
 
-    static void Show()
+    public static void Show()
     {
         foreach ((string kind, ZalnoviaScreenBase screen) in Screens())
         {
@@ -208,5 +235,21 @@ static class Program
             }
             Print(child, indent);
         }
+    }
+}
+
+static class Program
+{
+    static int Main(string[] args)
+    {
+        if (!Host.Boot(args.Length > 0 ? args[0] : "Boot"))
+        {
+            return 1;
+        }
+        string line;
+        while ((line = Console.ReadLine()) != null && Host.Execute(line))
+        {
+        }
+        return 0;
     }
 }
