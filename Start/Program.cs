@@ -137,7 +137,8 @@ public static class Host
     static void Tap(string name)
     {
         GameObject go = Find(name);
-        IPointerClickHandler handler = go?.GetComponents<IPointerClickHandler>().FirstOrDefault(h => ((Behaviour)h).isActiveAndEnabled);
+        // A button made at run time under a named holder is tapped through its holder's name.
+        IPointerClickHandler handler = go?.GetComponentsInChildren<IPointerClickHandler>().FirstOrDefault(h => ((Behaviour)h).isActiveAndEnabled);
         if (handler == null)
         {
             Console.WriteLine(go == null ? "" : name + " has nothing to tap");
@@ -231,7 +232,8 @@ public static class Host
             if (tappable != null && (tappable is Button || tappable is Toggle))
             {
                 string state = tappable is Toggle toggle ? (toggle.isOn ? " on" : " off") : "";
-                Console.WriteLine(indent + "[" + child.name + "]" + state + (tappable.interactable ? "" : " (disabled)"));
+                string label = child.name.EndsWith("(Clone)") ? t.name : child.name;
+                Console.WriteLine(indent + "[" + label + "]" + state + (tappable.interactable ? "" : " (disabled)"));
             }
             Print(child, indent);
         }

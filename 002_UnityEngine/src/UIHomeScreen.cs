@@ -185,11 +185,10 @@ public class UIHomeScreen : ZalnoviaScreenBase
         }
         else
         {
-            // The popup always shows the fixed 14400 seconds, which is 4 hours, not the time left
-            // on the timer.
-            var ts = System.TimeSpan.FromSeconds(14400d);
+            // The popup shows the hours and minutes left on the free-crate timer.
+            var ts = System.TimeSpan.FromSeconds(m_crateInventory.SecsTilNextFreeCrate());
 
-            string payload = m_noFreeCratePopup.FormatContent(ts.Hours.ToString());
+            string payload = m_noFreeCratePopup.FormatContent((int)ts.TotalHours, ts.Minutes);
             UIYesNoPopup.ShowConfirmWithImage(m_noFreeCratePopup.Title, payload, m_noFreeCratePopup.Image);
         }
     }
