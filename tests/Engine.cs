@@ -27,6 +27,20 @@ public abstract class EngineTest : IDisposable
         }
     }
 
+    /// <summary>
+    /// Starts the game as the host does, from the Boot prefab.
+    /// </summary>
+    protected static void Boot()
+    {
+        EngineLoop.Reset();
+        Assert.True(Host.Boot("Boot"));
+    }
+
+    protected static ZalnoviaScreenBase CurrentScreen
+    {
+        get { return ZalnoviaScreenManager.CurrentScreen; }
+    }
+
     protected static GameObject Spawn(string prefab)
     {
         return UnityEngine.Object.Instantiate(Resources.Load<GameObject>(prefab));
