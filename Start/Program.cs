@@ -164,7 +164,7 @@ public static class Host
         GameObject go = Find(name);
         foreach (Component c in go?.GetComponents<Component>() ?? new Component[0])
         {
-            MethodInfo m = c.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public, null, Type.EmptyTypes, null);
+            MethodInfo m = c.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public, null, Type.EmptyTypes, null);
             if (m != null)
             {
                 object result = m.Invoke(c, null);
