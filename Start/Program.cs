@@ -103,35 +103,44 @@ public static class Host
     /// </summary>
     static GameObject Find(string name)
     {
-        IEnumerable<GameObject> roots = Screens().Select(s => s.Item2.gameObject).Concat(EngineLoop.RootObjects());
-        foreach (GameObject root in roots)
+        // "Name#3" is the third active object of that name, as show lists list items.
+        string[] parts = name.Split('#');
+        Transform match = FindAll(parts[0]).Skip(parts.Length > 1 ? int.Parse(parts[1]) - 1 : 0).FirstOrDefault();
+        if (match == null)
         {
-            Transform found = root.name == name ? root.transform : FindIn(root.transform, name);
-            if (found != null)
-            {
-                return found.gameObject;
-            }
+            Console.WriteLine("Nothing active is called " + name);
         }
-        Console.WriteLine("Nothing active is called " + name);
-        return null;
+        return match?.gameObject;
     }
 
-    static Transform FindIn(Transform parent, string name)
+    static List<Transform> FindAll(string name)
     {
-        Transform found = parent.Find(name);
-        if (found != null && found.gameObject.activeInHierarchy)
+        List<Transform> found = new List<Transform>();
+        foreach (GameObject root in Screens().Select(s => s.Item2.gameObject).Concat(EngineLoop.RootObjects()))
         {
-            return found;
+            if (root.name == name)
+            {
+                found.Add(root.transform);
+            }
+            FindIn(root.transform, name, found);
+        }
+        return found.Distinct().ToList();
+    }
+
+    static void FindIn(Transform parent, string name, List<Transform> found)
+    {
+        Transform direct = parent.Find(name);
+        if (direct != null && direct.gameObject.activeInHierarchy)
+        {
+            found.Add(direct);
         }
         foreach (Transform child in parent)
         {
-            found = child.gameObject.activeInHierarchy ? FindIn(child, name) : null;
-            if (found != null)
+            if (child.gameObject.activeInHierarchy)
             {
-                return found;
+                FindIn(child, name, found);
             }
         }
-        return null;
     }
 
     static void Tap(string name)
@@ -232,7 +241,9 @@ public static class Host
             if (tappable != null && (tappable is Button || tappable is Toggle))
             {
                 string state = tappable is Toggle toggle ? (toggle.isOn ? " on" : " off") : "";
-                string label = child.name.EndsWith("(Clone)") ? t.name : child.name;
+                // Copies made at run time go by their holder's name, or by their number among their namesakes.
+                string label = !child.name.EndsWith("(Clone)") ? child.name
+                    : t.childCount == 1 ? t.name : child.name + "#" + (FindAll(child.name).IndexOf(child) + 1);
                 Console.WriteLine(indent + "[" + label + "]" + state + (tappable.interactable ? "" : " (disabled)"));
             }
             Print(child, indent);

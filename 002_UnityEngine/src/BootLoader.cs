@@ -56,7 +56,11 @@ public class BootLoader : MonoBehaviour
         {
             save.m_installDate = DateTime.Now;
             save.m_crateSlots = new CrateSlot[CrateInventory.k_maxSlots];
-            // With no saved loadout the library's defaults are loaded, then saved as the player's.
+            // With no saved loadout the library's defaults are loaded, then saved as the player's own cards.
+            foreach (var guid in CardLibrary.Instance.GetDefaults())
+            {
+                m_cardInventory.UnlockItem(guid);
+            }
             m_playerLoadout.Load(m_cardInventory);
             m_playerLoadout.Save();
             m_leaderboard.CreateLeaderboard(m_divisions.dataArray[0]);

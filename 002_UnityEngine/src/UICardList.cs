@@ -16,9 +16,11 @@ public class UICardList : MonoBehaviour
 		// Cards are rebuilt only when the count of unique items changes; otherwise existing cards
 		// are reused by index.
 		if (lootCards.Count != uniqueItems.Length) {
+			// The old cards go with their GameObjects and the list starts again from empty.
 			foreach(var lootCard in lootCards) {
-				Destroy (lootCard);
+				Destroy (lootCard.gameObject);
 			}
+			lootCards.Clear();
 
 			for (var i = 0; i < uniqueItems.Length; i++)
 			{

@@ -21,12 +21,12 @@ public class UIDriverList : MonoBehaviour
         // Spawn or destroy cards
         if (lootCards.Count != uniqueDrivers.Length)
         {
+            // The old cards go with their GameObjects and the list starts again from empty.
             foreach (var card in lootCards)
             {
-                // This destroys the component, not its GameObject, and the list is never cleared,
-                // so new cards are added after the old entries.
-                Destroy(card);
+                Destroy(card.gameObject);
             }
+            lootCards.Clear();
 
             for (int i = 0; i < uniqueDrivers.Length; ++i)
             {
@@ -39,8 +39,7 @@ public class UIDriverList : MonoBehaviour
         // Assign data to cards
         for (int i = 0; i < uniqueDrivers.Length; ++i)
         {
-            // Index i assumes the list lines up with uniqueDrivers, which holds only while the
-            // list was built from empty.
+            // The list was built from empty, so index i lines up with uniqueDrivers.
             UILootCard card = lootCards[i];
             var driverTemplate = uniqueDrivers[i];
             int cards = m_cardInventory.GetCards(driverTemplate.Guid);
