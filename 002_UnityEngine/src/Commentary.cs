@@ -221,6 +221,13 @@ public class Commentary : MonoBehaviour
 			return;
 		}
 
+		// A line still showing for this driver is replaced, so it stops playing and its cooldown
+		// starts.
+		if (CurrentFeedback[driverIndex].Duration > 0.0f)
+		{
+			StopCurrentFeedback(driverIndex);
+		}
+
 		CurrentFeedback[driverIndex].DriverIndex = driverIndex;
 		CurrentFeedback[driverIndex].ActionId = feedback.FeedbackAction;
 		// CommentIndex -1 marks this line as feedback rather than commentary.
@@ -383,8 +390,16 @@ public class Commentary : MonoBehaviour
 	private void Update()
 	{
 		CurrentComment.Update(Time.deltaTime);
-		CurrentFeedback[0].Update(Time.deltaTime);
-		CurrentFeedback[1].Update(Time.deltaTime);
+		// Feedback durations are milliseconds of unscaled time, as UIDriverFeedback counts them. A
+		// line that runs out, whether the panel timed it out, hid it or never showed it, stops
+		// playing, so its cooldown starts and it may play again.
+		for (int i = 0; i < CurrentFeedback.Length; i++)
+		{
+			if (CurrentFeedback[i].Update(Time.unscaledDeltaTime * 1000.0f))
+			{
+				StopCurrentFeedback(i);
+			}
+		}
 
 		// Cooldowns advance every frame, including while no line is showing.
 		foreach (KeyValuePair<EFeedbackId, FeedbackState> fs in feedbackState)

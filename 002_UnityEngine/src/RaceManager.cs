@@ -658,8 +658,9 @@ public class RaceManager : MonoBehaviour
                 m_cameraController = GetComponentInChildren<CameraController>();
                 m_raceAmbientSound = GetComponentInChildren<AudioSource>();
 
-                // prev is never assigned, so SetCameraTarget is not reached here.
-                AICar prev = null;
+                // Each track-side camera is handed the first local car, the one the race camera
+                // starts on.
+                AICar prev = GetLocalPlayerCar(0);
                 foreach (var follower in GetComponentsInChildren<CameraSplineFollower>(true))
                 {
                         follower.Setup();
@@ -943,9 +944,10 @@ public class RaceManager : MonoBehaviour
                                 car.SetDrivingStyle(EDrivingStyle.Conserve);
                         }
  
-                        // RaceFinished is raised from the lap of whichever local car completes the
-                        // pair. Retirements reach the same check through MoveRetiredCarFromTrack.
-                        if (car.Type == ECarType.LocalPlayer && HasPlayerFinished())
+                        // RaceFinished is raised once, from the finishing lap of whichever local car
+                        // completes the pair (finished cars go on lapping). Retirements reach the same
+                        // check through MoveRetiredCarFromTrack.
+                        if (car.Type == ECarType.LocalPlayer && car.CurrentLap == LapCount + 1 && HasPlayerFinished())
                         {
                                 EventRouter.Global.RouteEvent(MultiplayerEventCode.RaceFinished);
 

@@ -461,21 +461,18 @@ namespace UnityEngine
             {
                 t.SetPositionAndRotation(position.Value, rotation.Value);
             }
-            Activate(clone);
+            MarkLive(clone);
+            Lifecycle.ActiveChanged(clone, false);
             return map[original];
         }
 
-        static void Activate(GameObject go)
+        static void MarkLive(GameObject go)
         {
             go.m_isAsset = false;
             EngineLoop.Register(go);
             foreach (Transform child in go.transform.m_children)
             {
-                Activate(child.gameObject);
-            }
-            if (go.transform.parent == null || !go.transform.parent.gameObject.m_isAsset)
-            {
-                Lifecycle.ActiveChanged(go, false);
+                MarkLive(child.gameObject);
             }
         }
 
