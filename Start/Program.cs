@@ -129,15 +129,19 @@ public static class Host
 
     static void FindIn(Transform parent, string name, List<Transform> found)
     {
-        Transform direct = parent.Find(name);
-        if (direct != null && direct.gameObject.activeInHierarchy)
+        Transform path = name.Contains('/') ? parent.Find(name) : null;
+        if (path != null && path.gameObject.activeInHierarchy)
         {
-            found.Add(direct);
+            found.Add(path);
         }
         foreach (Transform child in parent)
         {
             if (child.gameObject.activeInHierarchy)
             {
+                if (child.name == name)
+                {
+                    found.Add(child);
+                }
                 FindIn(child, name, found);
             }
         }
@@ -156,12 +160,27 @@ public static class Host
         handler.OnPointerClick(new PointerEventData(EventSystem.current));
     }
 
+    /// <summary>
+    /// Types into the input field so named, ending the edit; or drags the slider so named to the
+    /// value and lets go.
+    /// </summary>
     static void TypeText(string name, string text)
     {
-        InputField field = Find(name)?.GetComponent<InputField>();
+        GameObject go = Find(name);
+        Slider slider = go?.GetComponent<Slider>();
+        if (slider != null)
+        {
+            slider.value = float.Parse(text, CultureInfo.InvariantCulture);
+            foreach (IPointerUpHandler handler in go.GetComponents<IPointerUpHandler>())
+            {
+                handler.OnPointerUp(new PointerEventData(EventSystem.current));
+            }
+            return;
+        }
+        InputField field = go?.GetComponent<InputField>();
         if (field == null)
         {
-            Console.WriteLine(name + " is no input field");
+            Console.WriteLine(name + " is no input field or slider");
             return;
         }
         field.text = text;
@@ -220,7 +239,7 @@ public static class Host
     }
 
     /// <summary>
-    /// The visible texts and the buttons and toggles that can be tapped.
+    /// The visible texts, the buttons and toggles that can be tapped and the sliders with their values.
     /// </summary>
     static void Print(Transform t, string indent)
     {
@@ -237,6 +256,10 @@ public static class Host
             if (!string.IsNullOrEmpty(content))
             {
                 Console.WriteLine(indent + child.name + ": " + content.Replace("\n", " | "));
+            }
+            if (tappable is Slider slider)
+            {
+                Console.WriteLine(indent + "[" + child.name + "] " + slider.value.ToString("0.00"));
             }
             if (tappable != null && (tappable is Button || tappable is Toggle))
             {

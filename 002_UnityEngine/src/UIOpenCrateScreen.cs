@@ -108,6 +108,9 @@ public class UIOpenCrateScreen : ZalnoviaScreenBase {
                 prizes = m_crateInventory.OpenCrate(m_slotIndex);
                 break;
         }
+        // The inventory leaves saving to its caller: this keeps the cards, the emptied slot and
+        // the reset race or free-crate timer on disk.
+        SaveManager.Save();
     }
 
     /// <summary>

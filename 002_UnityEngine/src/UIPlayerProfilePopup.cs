@@ -43,9 +43,10 @@ public class UIPlayerProfilePopup : ZalnoviaScreenBase
     {
         string name = m_profileName.text;
         // The name is written both to the save data and to the live profile so the two stay in
-        // step.
+        // step, and saved so it lasts past a restart.
         ZalnoviaSaveManager<Save>.Current.m_playerName = name;
         m_playerProfile.Current.m_username = name;
+        SaveManager.Save();
 
         EventRouter.Global.RouteEvent(F1EventCode.ProfileDataChanged);
         updateFromUserData();
