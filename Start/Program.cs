@@ -202,8 +202,30 @@ public static class Host
                 }
                 return;
             }
+            // A public field, as the inspector shows it (results an editor tool writes there).
+            FieldInfo f = c.GetType().GetField(method, BindingFlags.Instance | BindingFlags.Public);
+            if (f != null)
+            {
+                Describe(method, f.GetValue(c), "");
+                return;
+            }
         }
         Console.WriteLine(name + " has no method " + method);
+    }
+
+    static void Describe(string label, object value, string indent)
+    {
+        Type type = value?.GetType();
+        if (type == null || type.IsPrimitive || type.IsEnum || value is string)
+        {
+            Console.WriteLine(indent + label + ": " + value);
+            return;
+        }
+        Console.WriteLine(indent + label + ":");
+        foreach (FieldInfo f in type.GetFields(BindingFlags.Instance | BindingFlags.Public))
+        {
+            Describe(f.Name, f.GetValue(value), indent + "  ");
+        }
     }
 
     /// <summary>
@@ -257,13 +279,10 @@ public static class Host
             {
                 Console.WriteLine(indent + child.name + ": " + content.Replace("\n", " | "));
             }
-            if (tappable is Slider slider)
+            if (tappable != null && (tappable is Button || tappable is Toggle || tappable is Slider))
             {
-                Console.WriteLine(indent + "[" + child.name + "] " + slider.value.ToString("0.00"));
-            }
-            if (tappable != null && (tappable is Button || tappable is Toggle))
-            {
-                string state = tappable is Toggle toggle ? (toggle.isOn ? " on" : " off") : "";
+                string state = tappable is Toggle toggle ? (toggle.isOn ? " on" : " off")
+                    : tappable is Slider slider ? " " + slider.value.ToString("0.00") : "";
                 // Copies made at run time go by their holder's name, or by their number among their namesakes.
                 string label = !child.name.EndsWith("(Clone)") ? child.name
                     : t.childCount == 1 ? t.name : child.name + "#" + (FindAll(child.name).IndexOf(child) + 1);

@@ -131,9 +131,10 @@ public class AICarTweaker : MonoBehaviour
 				track.RaceFixedUpdate(0.03333f, false);
 				track.RaceUpdate(0.03333f, true, true);
 
+				// Counted in lap-time seconds, which run slower than the step by the rules' TimeWarp.
 				if (car.IsAtFullThrottle)
 				{
-					Setup.TimeAtFullThrottle += 0.03333f;
+					Setup.TimeAtFullThrottle += 0.03333f / F1GameRules.Rules.TimeWarp;
 				}
 
 				// This caps the run at 120 s so a car that never finishes cannot loop forever.
@@ -160,9 +161,10 @@ public class AICarTweaker : MonoBehaviour
 		}
 		finally
 		{
-			// The track is left with no registered cars, whatever happened during the lap.
-			track.UnregisterAllCars();
+			// The track is left with no registered cars, whatever happened during the lap. The car
+			// goes first: its OnDisable unregisters it, which fails on an already cleared list.
 			DestroyImmediate(car);
+			track.UnregisterAllCars();
 		}
 	}
 }
