@@ -130,13 +130,13 @@ public static class Host
     static void FindIn(Transform parent, string name, List<Transform> found)
     {
         Transform path = name.Contains('/') ? parent.Find(name) : null;
-        if (path != null && path.gameObject.activeInHierarchy)
+        if (path != null && Shown(path))
         {
             found.Add(path);
         }
         foreach (Transform child in parent)
         {
-            if (child.gameObject.activeInHierarchy)
+            if (Shown(child))
             {
                 if (child.name == name)
                 {
@@ -145,6 +145,22 @@ public static class Host
                 FindIn(child, name, found);
             }
         }
+    }
+
+    /// <summary>
+    /// Active, and not in a panel its animator toggle has hidden (on the device it is off screen).
+    /// </summary>
+    static bool Shown(Transform t)
+    {
+        for (Transform p = t; p != null; p = p.parent)
+        {
+            UIAnimatorToggle toggle = p.GetComponent<UIAnimatorToggle>();
+            if (toggle != null && !toggle.IsVisible)
+            {
+                return false;
+            }
+        }
+        return t.gameObject.activeInHierarchy;
     }
 
     static void Tap(string name)
@@ -267,7 +283,7 @@ public static class Host
     {
         foreach (Transform child in t)
         {
-            if (!child.gameObject.activeInHierarchy)
+            if (!Shown(child))
             {
                 continue;
             }

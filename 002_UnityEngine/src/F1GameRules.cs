@@ -33,10 +33,11 @@ public class F1GameRules : MonoBehaviour
     }
 
     /// <summary>
-    /// rank is 1-based (1 = first place), as RankScores counts it.
+    /// rank is 1-based (1 = first place), as RankScores counts it. A car not ranked yet (rank 99,
+    /// as in qualifying before its first lap) scores nothing.
     /// </summary>
     public static int GetScoreForRank(int rank)
     {
-        return Rules.RankScores[rank];
+        return rank < Rules.RankScores.Length ? Rules.RankScores[rank] : 0;
     }
 }

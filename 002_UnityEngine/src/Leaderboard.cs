@@ -59,6 +59,8 @@ public class Leaderboard : ScriptableObject {
         var current = (Division)SaveManager.Current.m_currentDivision;
         // Single throws unless exactly one division in the library matches the saved division.
         division = divisionLibrary.dataArray.Single(x => x.DIVISION == current);
+        // The rivals' gold catches up with the hours passed since the last start.
+        UpdateScores();
 
     }
 
@@ -105,6 +107,9 @@ public class Leaderboard : ScriptableObject {
                 break;
         }
 
+        // The rivals' gold moves with the hours passed before the player's gold is added.
+        UpdateScores();
+
         // Converts the 1-based rank into a list index; this relies on the player entry being
         // present.
         var playerPosition = GetPlayerPosition() - 1;
@@ -136,10 +141,8 @@ public class Leaderboard : ScriptableObject {
             SaveManager.Current.m_currentDivision--;
         }
 
-        // CreateLeaderboard replaces the division field, so the reward check below reads the new
-        // division's Rewardslots.
-        CreateLeaderboard(divisionLibrary.dataArray[SaveManager.Current.m_currentDivision]);
-
+        // The reward is granted before CreateLeaderboard replaces the division field, so it reads
+        // the ended division's Rewardslots; CreateLeaderboard's save keeps the crate.
         if (playerPosition <= division.Rewardslots) {
 
             if (playerPosition == 1) {
@@ -150,6 +153,8 @@ public class Leaderboard : ScriptableObject {
                 m_crateInventory.AddCrate(CrateType.Standard);
             }
         }
+
+        CreateLeaderboard(divisionLibrary.dataArray[SaveManager.Current.m_currentDivision]);
     }
 
     /// <summary>

@@ -17,9 +17,8 @@ public class UIDivisionScrollerItem : ZalnoviaScrollerItem
     protected override void OnIndexChanged(int index)
     {
         base.OnIndexChanged(index);
-        // The list is reversed so row 0 shows the last entry of dataArray. This assumes exactly 12
-        // divisions; more rows index out of range.
-        index = 11 - index;
+        // The list is reversed so row 0 shows the last entry of dataArray.
+        index = m_divisions.dataArray.Length - 1 - index;
         DivisionsData divisionData = m_divisions.dataArray[index];
 
         m_itemText.text = divisionData.DIVISION.ToString();

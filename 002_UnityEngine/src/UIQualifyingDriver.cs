@@ -117,9 +117,9 @@ public class UIQualifyingDriver : MonoBehaviour
             runUI.Gears.text = string.Format("{0}/{1}", aeroDrs, gearsDrs);
 
             string gap;
-            // The leader, or any car when no lead time exists, shows the car's last lap time
-            // instead of a gap.
-            gap = (car.LastLapTime).ToString("0.000");
+            // The leader, or any car when no lead time exists, shows this run's lap time instead of
+            // a gap.
+            gap = run.Time.ToString("0.000");
             if(car.QualifyingRank != 1 && firstQualifyingCar != null && firstQualifyingCar.LastLapTime > 0)
             {
                 // The gap is this run's time minus the leader's best lap, always shown with a plus

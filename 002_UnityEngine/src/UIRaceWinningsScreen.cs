@@ -4,8 +4,8 @@ using UnityEngine.UI;
 using TMPro;
 
 /// <summary>
-/// Post-race results screen. Winnings are computed and applied on every transition in, so entering
-/// this screen twice applies them twice.
+/// Post-race results screen. Winnings are computed and applied once per race; entering the screen
+/// again for the same race keeps what it showed.
 /// </summary>
 public class UIRaceWinningsScreen : ZalnoviaScreenBase
 {
@@ -82,6 +82,7 @@ public class UIRaceWinningsScreen : ZalnoviaScreenBase
     private int playerGoldDelta;
     private int rivalGoldDelta;
     private RaceResult result = RaceResult.Draw;
+    private AITrack m_paidTrack;
 
     public override void OnWillTransitionIn()
     {
@@ -91,7 +92,11 @@ public class UIRaceWinningsScreen : ZalnoviaScreenBase
         m_rivalPic.sprite = m_rival.Current.m_profilePic;
         m_seriesTitle.text = SeriesList.Instance.CurrentSeries.m_seriesTitle;
         m_seriesLogo.sprite = SeriesList.Instance.CurrentSeries.m_seriesImage;
-        setWinnings();
+        if (m_paidTrack != RaceManager.Track)
+        {
+            m_paidTrack = RaceManager.Track;
+            setWinnings();
+        }
     }
 
     public override void OnHasTransitionedIn()
@@ -153,17 +158,20 @@ public class UIRaceWinningsScreen : ZalnoviaScreenBase
         TeamInfo opponentTeam = RaceManager.Track.GetTeam(Team.Opponent);
 
         int maxFlags = currentSeries.m_maxFlags;
+        // The flags of the series raced, where ApplyPlayerWinnings adds them.
+        int flags = SeriesList.Instance.CurrentSeriesIndex == (int)SeriesLibrary.Factions.F2
+            ? ZalnoviaSaveManager<Save>.Current.m_series2Flags : ZalnoviaSaveManager<Save>.Current.m_series1Flags;
 
         // These clamps keep flags within 0 to maxFlags, e.g. 28 flags, +5, max 30 gives a delta of
         // 2, and 3 flags, -5 gives a delta of -3.
-        if (ZalnoviaSaveManager<Save>.Current.m_series1Flags + playerFlagDelta > maxFlags)
+        if (flags + playerFlagDelta > maxFlags)
         {
-            playerFlagDelta = maxFlags - ZalnoviaSaveManager<Save>.Current.m_series1Flags;
+            playerFlagDelta = maxFlags - flags;
         }
 
-        if (ZalnoviaSaveManager<Save>.Current.m_series1Flags + playerFlagDelta < 0)
+        if (flags + playerFlagDelta < 0)
         {
-            playerFlagDelta = -ZalnoviaSaveManager<Save>.Current.m_series1Flags;
+            playerFlagDelta = -flags;
         }
 
         if (m_rival.Current.m_flagCount + rivalFlagDelta > maxFlags)
@@ -182,7 +190,7 @@ public class UIRaceWinningsScreen : ZalnoviaScreenBase
 
         // Flags
         m_playerFlags.m_format = "{0}/" + maxFlags;
-        m_playerFlags.m_startValue = ZalnoviaSaveManager<Save>.Current.m_series1Flags;
+        m_playerFlags.m_startValue = flags;
         m_playerFlags.m_endValue = Math.Max(0, m_playerFlags.m_startValue + playerFlagDelta);
         // A zero delta shows as "+0" in the gain colour.
         m_playerFlagDelta.text = playerFlagDelta < 0 ? playerFlagDelta.ToString() : "+" + playerFlagDelta;

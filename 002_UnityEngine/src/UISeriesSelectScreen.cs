@@ -58,6 +58,11 @@ public class UISeriesSelectScreen : ZalnoviaScreenBase
 		// refresh settle for a frame before the unlock sign is shown.
 		yield return new WaitForSecondsRealtime(1f);
 		
+		// The series counts as reached once its unlock is shown, so the same unlock is not shown
+		// again on the next visit.
+		ZalnoviaSaveManager<Save>.Current.m_highestSeriesReached = unlocked;
+		SaveManager.Save();
+		
 		//refresh the scroller so that the new series becomes unlocked. 
 		m_scrollRect.RefreshContent();
 
@@ -117,7 +122,7 @@ public class UISeriesSelectScreen : ZalnoviaScreenBase
 
     private void tryGoToMatchmaking()
     {
-        // With 4 crates held, the player is asked first. Declining goes home and accepting
+        // With 4 crates held, the player is asked first. Yes goes home (to open a crate) and no
         // continues to matchmaking.
         if(m_crateInventory.NumCrates == 4)
 		{

@@ -18,7 +18,8 @@
 //   the field's type); {"asset": "Data/CardLibrary"} is another document by its Resources path (for a
 //   component field, the component of the prefab's root); a plain string for an art field (Sprite,
 //   Texture, Material, Mesh, RuntimeAnimatorController…) is a blank placeholder of that name, while an
-//   object for it is an inline instance with those fields (a Mesh's vertices and colours).
+//   object for it is an inline instance with those fields (a Mesh's vertices and colours), of the
+//   subclass its "type" names if it has one (a RenderTexture in a RawImage's Texture field).
 // - A UnityEvent (a Button's onClick…) is an array of persistent calls:
 //   [{"target": {"ref": "", "component": "UIHomeScreen"}, "method": "ClickRaceButton", "arg": 1}],
 //   where "arg" is optional and may itself be a reference.
@@ -373,8 +374,12 @@ namespace UnityEngine
                 }
                 return asset is GameObject prefab ? Pick(prefab, type) : asset;
             }
-            Object inline = (Object)Activator.CreateInstance(type, true);
-            Populate(inline, json, doc);
+            // An inline instance of the field's type, or of the subclass "type" names.
+            JObject fields = (JObject)json.DeepClone();
+            string subclass = (string)fields["type"];
+            fields.Remove("type");
+            Object inline = (Object)Activator.CreateInstance(subclass != null ? FindType(subclass) : type, true);
+            Populate(inline, fields, doc);
             return inline;
         }
 

@@ -150,7 +150,8 @@ public class ZalnoviaButton : Button
 
 /// <summary>
 /// A plain list: ItemCount copies of the item prefab under the content, each told its index.
-/// Snap and AutoScroll record the index scrolled to.
+/// Snap and AutoScroll record the index scrolled to; Snap binds the rows again, as a recycling list
+/// binds those it brings into view.
 /// </summary>
 public class ZalnoviaScrollRect : ScrollRect
 {
@@ -181,6 +182,7 @@ public class ZalnoviaScrollRect : ScrollRect
     public void Snap(float index)
     {
         Position = index;
+        RefreshContent();
     }
 
     public void AutoScroll(float index)

@@ -1,7 +1,10 @@
-// Stand-in for UnityEngine.EventSystems: pointer event data, the click handler interface, EventTrigger's
-// overridable pointer callbacks, and an EventSystem with no raycasters (nothing is hit headless;
-// the host taps buttons and toggles by calling OnPointerClick).
+// Stand-in for UnityEngine.EventSystems: pointer event data, the click and pointer-up handler
+// interfaces, EventTrigger's overridable pointer callbacks (pointer-up runs its PointerUp entries),
+// and an EventSystem with no raycasters (nothing is hit headless; the host taps buttons and toggles
+// by calling OnPointerClick, and lets go of a slider by calling OnPointerUp).
+using System;
 using System.Collections.Generic;
+using UnityEngine.Events;
 
 namespace UnityEngine.EventSystems
 {
@@ -72,14 +75,48 @@ namespace UnityEngine.EventSystems
         }
     }
 
-    public class EventTrigger : MonoBehaviour
+    public interface IPointerUpHandler : IEventSystemHandler
     {
+        void OnPointerUp(PointerEventData eventData);
+    }
+
+    public enum EventTriggerType
+    {
+        PointerUp
+    }
+
+    /// <summary>
+    /// Runs the entries set for an event (in a prefab: a slider's PointerUp) when it gets it.
+    /// </summary>
+    public class EventTrigger : MonoBehaviour, IPointerUpHandler
+    {
+        [Serializable]
+        public class TriggerEvent : UnityEvent<BaseEventData>
+        {
+        }
+
+        [Serializable]
+        public class Entry
+        {
+            public EventTriggerType eventID;
+            public TriggerEvent callback = new TriggerEvent();
+        }
+
+        public List<Entry> triggers = new List<Entry>();
+
         public virtual void OnPointerDown(PointerEventData eventData)
         {
         }
 
         public virtual void OnPointerUp(PointerEventData eventData)
         {
+            foreach (Entry entry in triggers)
+            {
+                if (entry.eventID == EventTriggerType.PointerUp)
+                {
+                    entry.callback.Invoke(eventData);
+                }
+            }
         }
 
         public virtual void OnPointerEnter(PointerEventData eventData)

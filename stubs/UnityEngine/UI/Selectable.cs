@@ -180,9 +180,15 @@ namespace UnityEngine.UI
 
     public class Slider : Selectable
     {
+        [Serializable]
+        public class SliderEvent : UnityEvent<float>
+        {
+        }
+
         [SerializeField] float m_MinValue;
         [SerializeField] float m_MaxValue = 1f;
         [SerializeField] float m_Value;
+        [SerializeField] SliderEvent m_OnValueChanged = new SliderEvent();
 
         public float maxValue
         {
@@ -194,10 +200,21 @@ namespace UnityEngine.UI
             }
         }
 
+        /// <summary>
+        /// A new value raises onValueChanged.
+        /// </summary>
         public virtual float value
         {
             get { return m_Value; }
-            set { m_Value = Mathf.Clamp(value, m_MinValue, m_MaxValue); }
+            set
+            {
+                float clamped = Mathf.Clamp(value, m_MinValue, m_MaxValue);
+                if (clamped != m_Value)
+                {
+                    m_Value = clamped;
+                    m_OnValueChanged.Invoke(clamped);
+                }
+            }
         }
     }
 
