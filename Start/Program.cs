@@ -170,7 +170,10 @@ public static class Host
         IPointerClickHandler handler = go?.GetComponentsInChildren<IPointerClickHandler>().FirstOrDefault(h => ((Behaviour)h).isActiveAndEnabled);
         if (handler == null)
         {
-            Console.WriteLine(go == null ? "" : name + " has nothing to tap");
+            if (go != null)
+            {
+                Console.WriteLine(name + " has nothing to tap");
+            }
             return;
         }
         handler.OnPointerClick(new PointerEventData(EventSystem.current));
