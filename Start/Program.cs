@@ -44,6 +44,25 @@ public static class Host
             return true;
         }
         Console.WriteLine("> " + line.Trim());
+        try
+        {
+            if (!Run(words, line))
+            {
+                return false;
+            }
+        }
+        catch (Exception e)
+        {
+            // As the player does, a fault in a handler is logged and the game goes on.
+            Debug.LogException(e is TargetInvocationException invocation ? invocation.InnerException : e);
+        }
+        EngineLoop.Run(2);
+        Show();
+        return true;
+    }
+
+    static bool Run(string[] words, string line)
+    {
         switch (words[0])
         {
             case "quit":
@@ -77,8 +96,6 @@ public static class Host
                 Console.WriteLine("Unknown command " + words[0]);
                 break;
         }
-        EngineLoop.Run(2);
-        Show();
         return true;
     }
 
