@@ -76,6 +76,9 @@ public static class Host
             case "wait":
                 EngineLoop.RunSeconds(float.Parse(words[1], CultureInfo.InvariantCulture));
                 break;
+            case "drag":
+                EngineLoop.Drag(new Vector2(float.Parse(words[1], CultureInfo.InvariantCulture), float.Parse(words[2], CultureInfo.InvariantCulture)));
+                break;
             case "call":
                 Call(words[1], words[2]);
                 break;

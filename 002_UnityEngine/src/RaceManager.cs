@@ -297,6 +297,9 @@ public class RaceManager : MonoBehaviour
                 // The singleton is claimed before the properties below, because LapCount reads it.
                 // A second RaceManager leaves the first as the instance.
                 if (m_instance == null) m_instance = this;
+                // The flag is static, so each track starts with weather on; the tutorial's practice
+                // race turns it off once its track is loaded.
+                m_weatherEnabled = true;
 
                 // At least one lap is needed, because the final-lap checks compare against
                 // LapCount and LapCount - 1.

@@ -214,8 +214,9 @@ public class UIQualifyingScreen : ZalnoviaScreenBase
         bool isWaitingForQ1Lap = (FTUEConfiguration.CurrentFTUEStep() == FTUEStep.Qualify_WatchLap);
         if (isWaitingForQ1Lap == true)
         {
-            ToggleStandings(true);
+            // Next comes first: ToggleStandings ignores calls before Qualify_NowOtherDriver.
             FTUEConfiguration.Next();
+            ToggleStandings(true);
         }
     }
 

@@ -259,7 +259,9 @@ public class UIRaceScreen : ZalnoviaScreenBase
             {
 				FTUEConfiguration.Next();
 			}
-            else if (car1.TyreCondition <= FTUEConfiguration.TyreConditionPitStopTrigger && index <= FTUEStep.Race_PitStopBtn)
+            // Only the wait step advances on worn tyres; the tyre-wear and pit-button steps that
+            // follow are left to their own taps.
+            else if (index == FTUEStep.Race_WaitForTyresToWearDown && car1.TyreCondition <= FTUEConfiguration.TyreConditionPitStopTrigger)
             {
 				FTUEConfiguration.Next();
             }

@@ -113,6 +113,21 @@ namespace UnityEngine
         }
 
         /// <summary>
+        /// Presses the mouse at the origin, moves it by the offset and lets go, a frame each, as a
+        /// finger dragging across the screen does.
+        /// </summary>
+        public static void Drag(Vector2 offset)
+        {
+            Input.SetMouse(true, true, false, Vector3.zero);
+            Step();
+            Input.SetMouse(false, true, false, offset);
+            Step();
+            Input.SetMouse(false, false, true, offset);
+            Step();
+            Input.SetMouse(false, false, false, offset);
+        }
+
+        /// <summary>
         /// Sends OnApplicationFocus to every live component, as the device does.
         /// </summary>
         public static void SendApplicationFocus(bool focus)

@@ -1,12 +1,15 @@
-// Stand-in for UnityEngine.Input: a headless device, with no touches, no key or mouse button held,
-// and the mouse at the origin.
+// Stand-in for UnityEngine.Input: a headless device, with no touches and no key held; the mouse's
+// first button is pressed, moved and let go only by the host's drag (EngineLoop.Drag).
 using System;
 
 namespace UnityEngine
 {
     public static class Input
     {
-        public static Vector3 mousePosition { get { return Vector3.zero; } }
+        static bool s_down, s_held, s_up;
+        static Vector3 s_mousePosition;
+
+        public static Vector3 mousePosition { get { return s_mousePosition; } }
         public static bool touchPressureSupported { get { return false; } }
         public static int touchCount { get { return 0; } }
 
@@ -22,17 +25,28 @@ namespace UnityEngine
 
         public static bool GetMouseButton(int button)
         {
-            return false;
+            return button == 0 && s_held;
         }
 
         public static bool GetMouseButtonDown(int button)
         {
-            return false;
+            return button == 0 && s_down;
         }
 
         public static bool GetMouseButtonUp(int button)
         {
-            return false;
+            return button == 0 && s_up;
+        }
+
+        /// <summary>
+        /// The mouse for the next frame: pressed this frame, held, let go this frame, and where it is.
+        /// </summary>
+        internal static void SetMouse(bool down, bool held, bool up, Vector3 position)
+        {
+            s_down = down;
+            s_held = held;
+            s_up = up;
+            s_mousePosition = position;
         }
     }
 
