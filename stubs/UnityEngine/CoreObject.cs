@@ -20,11 +20,6 @@ namespace UnityEngine
             set { m_name = value; }
         }
 
-        public int GetInstanceID()
-        {
-            return m_instanceId;
-        }
-
         static bool IsNull(Object o)
         {
             return ReferenceEquals(o, null) || o.m_destroyed;
@@ -124,10 +119,6 @@ namespace UnityEngine
                 }
                 obj.m_destroyed = true;
             }
-        }
-
-        public static void DontDestroyOnLoad(Object target)
-        {
         }
     }
 

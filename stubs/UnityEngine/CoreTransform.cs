@@ -109,11 +109,6 @@ namespace UnityEngine
             siblings.Insert(Mathf.Clamp(index, 0, siblings.Count), this);
         }
 
-        public void SetAsLastSibling()
-        {
-            SetSiblingIndex(int.MaxValue);
-        }
-
         /// <summary>
         /// Finds a child by name, or by a path of child names ("Body/Wheel").
         /// </summary>
@@ -165,17 +160,6 @@ namespace UnityEngine
         {
             get { return m_LocalScale; }
             set { m_LocalScale = value; }
-        }
-
-        public Vector3 localEulerAngles
-        {
-            get { return m_LocalRotation.eulerAngles; }
-            set { m_LocalRotation = Quaternion.Euler(value); }
-        }
-
-        public Vector3 lossyScale
-        {
-            get { return m_parent == null ? m_LocalScale : Vector3.Scale(m_parent.lossyScale, m_LocalScale); }
         }
 
         public Vector3 position
@@ -236,11 +220,6 @@ namespace UnityEngine
         static float Divide(float value, float scale)
         {
             return scale == 0f ? 0f : value / scale;
-        }
-
-        public Vector3 TransformDirection(Vector3 direction)
-        {
-            return rotation * direction;
         }
 
         public void SetPositionAndRotation(Vector3 newPosition, Quaternion newRotation)

@@ -276,11 +276,6 @@ namespace UnityEngine
             m_parameters[name] = value;
         }
 
-        public bool GetBool(string name)
-        {
-            return m_parameters.TryGetValue(name, out object value) && value is bool b && b;
-        }
-
         public void SetFloat(string name, float value)
         {
             m_parameters[name] = value;
