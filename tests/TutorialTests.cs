@@ -11,20 +11,21 @@ using Xunit;
 /// </summary>
 public class TutorialTests : EngineTest
 {
-    // A first launch in parts, each with the step it must stop at: the practice up to worn tyres
-    // (intro, qualifying, race controls, camera), then its pit stop and finish, then the guided new
-    // race (home, game mode, series, matchmaking, qualifying against the rival), whose race is
-    // forfeited back home.
+    // A first launch in parts, each with the step it must stop at: driver 1's qualifying lap, tuned
+    // a step at a time, then the practice up to worn tyres (race controls, camera), then its pit
+    // stop and finish, then the guided new race (home, game mode, series, matchmaking, qualifying
+    // against the rival), whose race is forfeited back home.
     static readonly (string[] Lines, FTUEStep Reached)[] s_walk =
     {
         (new[] { "tap ContinueButton", "type NameInput Robin", "tap ContinueButton", "wait 2.5",
             "tap TapToContinue", "tap SendOutButton1", "tap TapToContinue", "tap SoftButton",
             "tap TapToContinue", "tap TapToContinue", "tap TapToContinue",
-            "type AeroSlider 0.5", "type GearingSlider 0.5", "tap SendOutButton", "wait 4",
-            "tap SendOutButton2", "tap SendOutButton", "wait 4", "tap ReadyButton", "wait 10",
+            "type AeroSlider 0.7", "type GearingSlider 0.4", "tap SendOutButton", "wait 4" },
+            FTUEStep.Qualify_NowOtherDriver),
+        (new[] { "tap SendOutButton2", "tap SendOutButton", "wait 4", "tap ReadyButton", "wait 10",
             "tap TapToContinue", "tap TapToContinue", "tap Attack1", "wait 6", "tap Driver2Button", "wait 6",
             "drag 50 0", "wait 3", "tap CameraButton", "wait 20" }, FTUEStep.Race_TyreWear),
-        (new[] { "tap TapToContinue", "tap Pit1Button", "tap SoftTyres1", "tap TapToContinue", "wait 55" },
+        (new[] { "tap TapToContinue", "tap Pit1Button", "tap SoftTyres1", "tap TapToContinue", "wait 120" },
             FTUEStep.Race_CompleteFireworks),
         (new[] { "tap TapToContinue", "tap RaceButton", "tap GameModeItem(Clone)#1", "tap TapToContinue",
             "tap SeriesItem(Clone)#1", "wait 15", "tap TapToContinue",
@@ -68,7 +69,12 @@ public class TutorialTests : EngineTest
             {
                 Run(lines);
                 Assert.Equal(reached, FTUEConfiguration.CurrentFTUEStep());
-                if (reached == FTUEStep.Race_CompleteFireworks)
+                if (reached == FTUEStep.Qualify_NowOtherDriver)
+                {
+                    QualifyingRun run = RaceManager.GetLocalPlayerCar(0).GetQualifyingRun(0);
+                    Assert.Equal((0.7f, 0.4f), (run.Aero, run.Gears));
+                }
+                else if (reached == FTUEStep.Race_CompleteFireworks)
                 {
                     Assert.Equal(1, RaceManager.GetLocalPlayerCar(0).NumberOfPitStops);
                 }
@@ -85,6 +91,26 @@ public class TutorialTests : EngineTest
         Assert.Equal("Robin", SaveManager.Current.m_playerName);
         Assert.IsType<UIHomeScreen>(CurrentScreen);
         Assert.DoesNotContain(ZalnoviaScreenManager.OpenOverlays, o => o.name.StartsWith("FTUE"));
+    }
+
+    // Driver 2 may be set up first; driver 1, whose tyres the tutorial watches, then goes out on the
+    // longest-lasting tyre and is told to conserve, and still wears them down before the finish.
+    [Fact]
+    public void DriverTwoFirstWithDriverOneOnHardTyresReachesTheTyreWearStep()
+    {
+        Boot();
+        Run(new[] { "tap ContinueButton", "type NameInput Robin", "tap ContinueButton", "wait 2.5",
+            "tap TapToContinue", "tap SendOutButton2", "tap TapToContinue", "tap SoftButton",
+            "tap TapToContinue", "tap TapToContinue", "tap TapToContinue",
+            "type AeroSlider 0.5", "type GearingSlider 0.5", "tap SendOutButton", "wait 4",
+            "tap SendOutButton1", "tap HardButton", "tap SendOutButton", "wait 4", "tap ReadyButton", "wait 10",
+            "tap TapToContinue", "tap TapToContinue", "tap Conserve1", "wait 6", "tap Driver2Button", "wait 6",
+            "drag 50 0", "wait 3", "tap CameraButton", "wait 90" });
+
+        AICar car = RaceManager.GetLocalPlayerCar(0);
+        Assert.Equal(FTUEStep.Race_TyreWear, FTUEConfiguration.CurrentFTUEStep());
+        Assert.Equal(ETyreType.Hard, car.CurrentTyres);
+        Assert.False(car.HasFinishedRace());
     }
 
     [Fact]

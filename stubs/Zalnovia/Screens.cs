@@ -437,7 +437,8 @@ public class ZalnoviaScreenManager : MonoBehaviour
 
     /// <summary>
     /// The old screen starts out before the new one starts in; the new one gets its data before it
-    /// starts in. Overlays the new screen does not list close, and those it lists open.
+    /// starts in. Overlays the new screen does not list close, and those it lists open. The screen
+    /// already shown stays as it is, so what the player set on it is kept.
     /// </summary>
     void DoGoToScreen(ScreenNames name, object data, bool addToHistory)
     {
@@ -448,7 +449,6 @@ public class ZalnoviaScreenManager : MonoBehaviour
         }
         if (next == m_current)
         {
-            next.RefreshContent(data);
             next.Open();
             return;
         }
