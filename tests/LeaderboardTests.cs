@@ -72,10 +72,14 @@ public class LeaderboardTests : EngineTest
     {
         CrateTests.BootHome(save => { });
 
-        Host.Execute("tap LeaderboardButton");
+        // The player's entry was made under the default name; the row shows the name given since.
+        foreach (string line in new[] { "tap ProfileButton", "type NameInput Robin", "tap CloseButton", "tap LeaderboardButton" })
+        {
+            Host.Execute(line);
+        }
         Transform rows = CurrentScreen.transform.Find("LeagueList/Content");
         Assert.Equal(100, rows.childCount);
-        Assert.Contains(rows.Cast<Transform>(), row => row.Find("NameText").GetComponent<ZalnoviaText>().text == "YOU");
+        Assert.Contains(rows.Cast<Transform>(), row => row.Find("NameText").GetComponent<ZalnoviaText>().text == "Robin");
         Host.Execute("tap ViewDivisionsButton");
         Transform divisions = CurrentScreen.transform.Find("DivisionsList/Content");
         Assert.Equal("Legend", divisions.GetChild(0).Find("DivisionText").GetComponent<ZalnoviaText>().text);

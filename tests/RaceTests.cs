@@ -68,6 +68,18 @@ public class RaceTests : EngineTest
     }
 
     [Fact]
+    public void ARaceThatEndsWhileTheFootageIsShownMovesOnToTheResultsOnceBack()
+    {
+        StartRace();
+        RaceManager.LapCount = 1;
+        Host.Execute("tap FootageButton");
+        WaitFor(RaceManager.HasPlayerFinished, 90f);
+        Host.Execute("tap Background");
+        Host.Execute("wait 3");
+        Assert.IsType<UIRaceFinishedScreen>(CurrentScreen);
+    }
+
+    [Fact]
     public void ATyreChosenOnThePitControlsIsFittedAtTheStop()
     {
         StartRace();

@@ -93,6 +93,9 @@ public class ToTheGridTests : EngineTest
             Assert.Equal(0.3f, run.Aero);
             Assert.Equal(0.7f, RaceManager.GetLocalPlayerCar(1).GetQualifyingRun(0).Gears);
             Assert.NotEqual(Text("Driver1/Runs/Run1/GapText"), Text("Driver1/Runs/Run2/GapText"));
+            // Each driver's row shows the place in qualifying, not on the track.
+            Assert.Equal(RaceManager.GetLocalPlayerCar(0).QualifyingRank.ToString(), Text("Driver1/PositionText"));
+            Assert.Equal(RaceManager.GetLocalPlayerCar(1).QualifyingRank.ToString(), Text("Driver2/PositionText"));
             Host.Execute("tap ReadyButton");
             Assert.IsType<UICountdownScreen>(CurrentScreen);
         });

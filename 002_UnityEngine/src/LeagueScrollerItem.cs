@@ -18,13 +18,14 @@ public class LeagueScrollerItem : ZalnoviaScrollerItem
     }
 
     /// <summary>
-    /// Shows the leaderboard entry at this 0-based index: rank, name and gold.
+    /// Shows the leaderboard entry at this 0-based index: rank, name and gold. The player's row
+    /// shows the save's current name, which may be given or changed after the entry was made.
     /// </summary>
     public void DisplayLeaderboardRow(int index)
     {
         var entry = m_leaderboard.GetEntry(index);
         this.m_itemText.text = (index + 1).ToString();
-        this.m_playerName.text = entry.m_playerName;
+        this.m_playerName.text = entry.m_isPlayer ? SaveManager.Current.m_playerName : entry.m_playerName;
         this.m_reward.text = entry.m_gold.ToString("N0");
 
         // The local player's row is highlighted.

@@ -212,8 +212,9 @@ public class UIQualifyingDriver : MonoBehaviour
     {
         if (car.DidQualify)
         {
-           // Race rank is used once a race mode is set; otherwise the qualifying rank is used.
-           int driverRank = RaceManager.GetRaceMode() != RaceManager.F1RaceMode.None
+           // Race rank is used while the race runs; in qualifying, or with no mode set, the qualifying
+           // rank is used.
+           int driverRank = RaceManager.GetRaceMode() == RaceManager.F1RaceMode.RealTime
                 ?
                 car.RaceRank
                 :

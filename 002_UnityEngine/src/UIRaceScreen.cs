@@ -124,6 +124,8 @@ public class UIRaceScreen : ZalnoviaScreenBase
         m_eventSubscriptions.Add(EventRouter.Global.Subscribe(OnHideDriverFeedback, MultiplayerEventCode.HideDriverFeedback));
         m_eventSubscriptions.Add(EventRouter.Global.Subscribe(OnHideCommentaryAndFeedback, MultiplayerEventCode.HideCommentaryAndFeedback));
         m_eventSubscriptions.Add(EventRouter.Global.Subscribe(OnGotPitMessage, F1EventCode.OpenPitOptions));
+        // A race that ended while the footage screen was open moves on now the player is back.
+        if (RaceManager.HasPlayerFinished()) OnRaceFinished(null, null);
 
 		m_playerName.text = ZalnoviaSaveManager<Save>.Current.m_playerName;
         m_playerPoints.text = ZalnoviaSaveManager<Save>.Current.FlagTotal().ToString();
