@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using Xunit;
 
 public class NetworkTests : EngineTest
@@ -47,16 +48,20 @@ public class NetworkTests : EngineTest
     }
 
     [Fact]
-    public void ADrivingStyleChangeReachesTheTrackCarThroughCommandAndRpc()
+    public void ADrivingStyleTapReachesThatPlayerCarAloneThroughCommandAndRpc()
     {
         HostAndJoin();
+        AICar first = RaceManager.GetLocalPlayerCar(0);
+        AICar second = RaceManager.GetLocalPlayerCar(1);
+        Dictionary<AICar, EDrivingStyle> others = Enumerable.Range(0, RaceManager.Track.NumCars).Select(RaceManager.Track.GetCar)
+            .Where(c => c != first && c != second).ToDictionary(c => c, c => c.CurrentDrivingStyle);
 
-        // As the driving-style toggle sends it; the RPC's car index is a track car index, so it
-        // reaches track car 0 and not the local player's first car.
-        EventRouter.Global.RouteEvent(MultiplayerEventCode.SetDrivingStyle, 0, EDrivingStyle.Conserve);
+        Host.Execute("tap Attack1");
+        Host.Execute("tap Conserve2");
 
-        Assert.Equal(EDrivingStyle.Conserve, RaceManager.Track.GetCar(0).CurrentDrivingStyle);
-        Assert.NotEqual(EDrivingStyle.Conserve, RaceManager.GetLocalPlayerCar(0).CurrentDrivingStyle);
+        Assert.Equal(EDrivingStyle.Attack, first.CurrentDrivingStyle);
+        Assert.Equal(EDrivingStyle.Conserve, second.CurrentDrivingStyle);
+        Assert.All(others, other => Assert.Equal(other.Value, other.Key.CurrentDrivingStyle));
     }
 
     [Fact]

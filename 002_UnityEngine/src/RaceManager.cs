@@ -1162,7 +1162,7 @@ public class RaceManager : MonoBehaviour
                 NetworkPlayer localPlayer = NetworkPlayer.GetLocalPlayer();
                 if (localPlayer != null)
                 {
-                        localPlayer.SetDrivingStyle(drivingStyle, carIndex);
+                        localPlayer.SetDrivingStyle(drivingStyle, car.CarIndex);
                 }
                 else
                 {
