@@ -184,36 +184,12 @@ public class ScreenResource : MonoBehaviour
 }
 
 /// <summary>
-/// ScreenNames under the framework's own name, with NULL for no screen.
+/// The framework's screen names, whose values are the game's ScreenNames values; the game names
+/// only NULL, no screen.
 /// </summary>
 public enum ZalnoviaUIScreenNames
 {
-    NULL = 0,
-    HomeScreen = 1,
-    RaceScreen = 2,
-    SeriesScreen = 3,
-    SendDriverOutScreen = 4,
-    FootageCaptureScreen = 5,
-    RankingScreen = 6,
-    CountdownScreen = 7,
-    GameModeScreen = 8,
-    PitStopScreen = 9,
-    StrategyScreen = 10,
-    QualifyingScreen = 11,
-    MatchmakingScreen = 12,
-    RaceFinishedScreen = 13,
-    TrackLoadingScreen = 14,
-    CardsScreen = 15,
-    LeaderboardScreen = 16,
-    RaceWinningsScreen = 17,
-    LeaderboardPositionUpdatedScreen = 18,
-    BootScreen = 19,
-    PauseScreen = 20,
-    ForfeitScreen = 21,
-    DivisionEndedScreen = 22,
-    OpenCrateScreen = 23,
-    FTUEIntroScreen = 24,
-    FTUEOutroScreen = 25
+    NULL = 0
 }
 
 /// <summary>
