@@ -13,7 +13,7 @@ public class TutorialTests : EngineTest
 {
     // A first launch in parts, each with the step it must stop at: driver 1's qualifying lap, tuned
     // a step at a time, then the practice up to worn tyres (race controls, camera), then its pit
-    // stop and finish, then the guided new race (home, game mode, series, matchmaking, qualifying
+    // stop, then its finish, then the guided new race (home, game mode, series, matchmaking, qualifying
     // against the rival), whose race is forfeited back home.
     static readonly (string[] Lines, FTUEStep Reached)[] s_walk =
     {
@@ -25,8 +25,8 @@ public class TutorialTests : EngineTest
         (new[] { "tap SendOutButton2", "tap SendOutButton", "wait 4", "tap ReadyButton", "wait 10",
             "tap TapToContinue", "tap TapToContinue", "tap Attack1", "wait 6", "tap Driver2Button", "wait 6",
             "drag 50 0", "wait 3", "tap CameraButton", "wait 20" }, FTUEStep.Race_TyreWear),
-        (new[] { "tap TapToContinue", "tap Pit1Button", "tap SoftTyres1", "tap TapToContinue", "wait 120" },
-            FTUEStep.Race_CompleteFireworks),
+        (new[] { "tap TapToContinue", "tap Pit1Button", "tap SoftTyres1" }, FTUEStep.Race_DriverPitting),
+        (new[] { "tap TapToContinue", "wait 120" }, FTUEStep.Race_CompleteFireworks),
         (new[] { "tap TapToContinue", "tap RaceButton", "tap GameModeItem(Clone)#1", "tap TapToContinue",
             "tap SeriesItem(Clone)#1", "wait 15", "tap TapToContinue",
             "tap SendOutButton1", "tap SendOutButton", "tap SendOutButton2", "tap SendOutButton", "wait 5",
@@ -73,6 +73,14 @@ public class TutorialTests : EngineTest
                 {
                     QualifyingRun run = RaceManager.GetLocalPlayerCar(0).GetQualifyingRun(0);
                     Assert.Equal((0.7f, 0.4f), (run.Aero, run.Gears));
+                }
+                else if (reached == FTUEStep.Race_DriverPitting)
+                {
+                    // The race waits while the pit-stop dialog is read.
+                    AICar car = RaceManager.GetLocalPlayerCar(0);
+                    float distance = car.TrackDistance;
+                    Run(new[] { "wait 30" });
+                    Assert.Equal(distance, car.TrackDistance);
                 }
                 else if (reached == FTUEStep.Race_CompleteFireworks)
                 {
