@@ -96,6 +96,48 @@ public class RaceTests : EngineTest
         Assert.True(car.TyreCondition > 0.9f);
     }
 
+    static bool IsOn(string path)
+    {
+        return CurrentScreen.transform.Find(path).GetComponent<Toggle>().isOn;
+    }
+
+    // The strategy screen shows the car's orders as given on the race screen and leaves them be;
+    // a change made there reaches the car on Confirm.
+    [Fact]
+    public void TheStrategyScreenShowsEachCarAsItIsAndChangesItOnlyOnConfirm()
+    {
+        StartRace();
+        AICar car = RaceManager.GetLocalPlayerCar(0);
+        foreach (string line in new[] { "tap Attack1", "tap Pit1Button", "tap HardTyres1", "tap Conserve1" })
+        {
+            Host.Execute(line);
+        }
+        foreach (string close in new[] { "tap CancelButton", "tap ConfirmButton" })
+        {
+            Host.Execute("tap StrategyButton");
+            Assert.True(IsOn("DrivingStyle/Conserve") && IsOn("PitMode/PitThisLap") && IsOn("Tyres/HardTyres"));
+            Host.Execute(close);
+        }
+        Assert.Equal((EDrivingStyle.Conserve, true, ETyreType.Hard), (car.CurrentDrivingStyle, car.DoPitStop, car.NextPitTyres));
+
+        foreach (string line in new[] { "tap StrategyButton", "tap Attack", "tap SoftTyres", "tap LetTeamMatePass", "tap CancelButton" })
+        {
+            Host.Execute(line);
+        }
+        Assert.Equal((EDrivingStyle.Conserve, ETyreType.Hard, ETeamOrders.AllowPast), (car.CurrentDrivingStyle, car.NextPitTyres, car.CurrentTeamOrders));
+        foreach (string line in new[] { "tap StrategyButton", "tap Attack", "tap SoftTyres", "tap ConfirmButton" })
+        {
+            Host.Execute(line);
+        }
+        Assert.Equal((EDrivingStyle.Attack, ETyreType.Soft), (car.CurrentDrivingStyle, car.NextPitTyres));
+
+        Host.Execute("tap Driver2Button");
+        Host.Execute("tap StrategyButton");
+        Assert.True(IsOn("TeamOrders/RaceTeamMate"));
+        Host.Execute("tap CancelButton");
+        Assert.Equal(ETeamOrders.Race, RaceManager.GetLocalPlayerCar(1).CurrentTeamOrders);
+    }
+
     [Fact]
     public void ABrokenRearWingRaisesTheRearWingFeedbackOnTheDriversPanel()
     {

@@ -45,9 +45,11 @@ public class UIStrategyOverlay : ZalnoviaScreenBase
 		
 		m_driverWidget.m_driverID = RaceManager.SelectedDriver;
 		
+		// Each group is switched off without callbacks, so the toggles left on last time don't
+		// overwrite the values just read from the car.
 		toggleTyreOptions(pitStatus);
 		
-		m_drivingStyleToggles[0].group.SetAllTogglesOff();
+		m_drivingStyleToggles[0].group.SetAllTogglesOff(false);
 		switch(drivingStyle)
 		{
 			case EDrivingStyle.Conserve:
@@ -65,7 +67,7 @@ public class UIStrategyOverlay : ZalnoviaScreenBase
 				throw new ArgumentOutOfRangeException();
 		}
 		
-		m_teamOrderToggles[0].group.SetAllTogglesOff();
+		m_teamOrderToggles[0].group.SetAllTogglesOff(false);
 		switch(teamOrders)
 		{
 			case ETeamOrders.Race:
@@ -78,7 +80,7 @@ public class UIStrategyOverlay : ZalnoviaScreenBase
 				throw new ArgumentOutOfRangeException();
 		}
 		
-		m_pitModeToggles[0].group.SetAllTogglesOff();
+		m_pitModeToggles[0].group.SetAllTogglesOff(false);
 		if(pitStatus)
 		{
 			// Pit toggle index 1 means pit this lap and index 0 means stay out.
@@ -123,7 +125,7 @@ public class UIStrategyOverlay : ZalnoviaScreenBase
 
 		Debug.Log(tyreType + " should now be highlighted");
 		
-		m_tyreToggles[0].group.SetAllTogglesOff();
+		m_tyreToggles[0].group.SetAllTogglesOff(false);
 		switch(tyreType)
 		{
 			// None leaves every tyre toggle off.

@@ -54,7 +54,7 @@ namespace UnityEngine.UI
         {
         }
 
-        [SerializeField] bool m_IsOn;
+        [SerializeField] internal bool m_IsOn;
         [SerializeField] ToggleGroup m_Group;
 
         public ToggleEvent onValueChanged = new ToggleEvent();
@@ -137,13 +137,23 @@ namespace UnityEngine.UI
 
         readonly List<Toggle> m_toggles = new List<Toggle>();
 
-        public void SetAllTogglesOff()
+        /// <summary>
+        /// Without the callback, the toggles go off without raising onValueChanged, as in Unity.
+        /// </summary>
+        public void SetAllTogglesOff(bool sendCallback = true)
         {
             bool allowSwitchOff = m_AllowSwitchOff;
             m_AllowSwitchOff = true;
             foreach (Toggle toggle in m_toggles.ToArray())
             {
-                toggle.isOn = false;
+                if (sendCallback)
+                {
+                    toggle.isOn = false;
+                }
+                else
+                {
+                    toggle.m_IsOn = false;
+                }
             }
             m_AllowSwitchOff = allowSwitchOff;
         }
