@@ -1076,7 +1076,7 @@ public partial class AICar : MonoBehaviour
 
         ++m_numPitStops;
 
-        ++RaceManager.PlayerStat_NumPitStops;
+        if (Type == ECarType.LocalPlayer) ++RaceManager.PlayerStat_NumPitStops;
     }
 
     public void ResetBestLap()
@@ -2149,9 +2149,10 @@ public partial class AICar : MonoBehaviour
                     minBlockRaceLine = Mathf.Clamp(minBlockRaceLine, 0.0f, 1.0f);
                     maxBlockRaceLine = Mathf.Clamp(maxBlockRaceLine, 0.0f, 1.0f);
 
-                    // Maps 0..1 to lane slots 0..11. The -0.01 keeps a value of 1 in slot 11.
+                    // Maps 0..1 to lane slots 0..11. The -0.01 keeps a value of 1 in slot 11, and the
+                    // ceiling is held there too.
                     int minBlockLineIndex = Mathf.FloorToInt(minBlockRaceLine * (blockers.Count - 0.01f));
-                    int maxBlockLineIndex = Mathf.CeilToInt(maxBlockRaceLine * (blockers.Count - 0.01f));
+                    int maxBlockLineIndex = Mathf.Min(Mathf.CeilToInt(maxBlockRaceLine * (blockers.Count - 0.01f)), blockers.Count - 1);
 
                     for (int l = minBlockLineIndex; l <= maxBlockLineIndex; ++l)
                     {
@@ -2601,11 +2602,11 @@ public partial class AICar : MonoBehaviour
                 if (lfInKR.PointDistance(wp) > 0.0f)
                 {
                     surface = WheelSurface.TrackDry;
-                    onKerb = true;
                 }
                 else if (lfOutKR.PointDistance(wp) > 0.0f) 
                 {
                     surface = WheelSurface.TrackDry;
+                    onKerb = true;
                 }
                 else if (lfInMR.PointDistance(wp) > 0.0f) 
                 {
@@ -2896,7 +2897,7 @@ public partial class AICar : MonoBehaviour
             if (InPitLane || RaceManager.IsSafetyCarActive)
             {
                 rangeToCar -= (kCarLength * 1.3f); // Pad with extra space in pit lane...
-                if (speedDelta > 20f)
+                if (speedDelta < -20f)
                 {
                     //when approaching fast and in pitlane, avoid headon collision by braking harder
                     targetBrakeScale = 4.0f;

@@ -6,14 +6,14 @@ using UnityEngine;
 public partial class AICar : MonoBehaviour
 {
     /// <summary>
-    /// Test hook: smoothness is a raw factor here, while the other values are percentages.
+    /// Test hook: the values are percentages, as the driver's stats are.
     /// </summary>
     public void UpdateDriverProfileForTesting(float braking, float cornering, float smoothness)
     {
         F1GameRulesData rules = F1GameRules.Rules;
         if (rules)
         {
-            m_driverFactors.Smoothness = smoothness;
+            m_driverFactors.Smoothness = PercentToFactor(smoothness);
             m_driverFactors.BrakingThreshold = LerpPercent(rules.BadDriver.BrakingThreshold, rules.GoodDriver.BrakingThreshold, braking);
             m_driverFactors.CorneringSpeedScale = LerpPercent(rules.BadDriver.CorneringSpeedScale, rules.GoodDriver.CorneringSpeedScale, cornering);
             m_driverFactors.SmoothnessTyreWearScale = LerpPercent(rules.BadDriver.SmoothnessTyreWearScale, rules.GoodDriver.SmoothnessTyreWearScale, smoothness);

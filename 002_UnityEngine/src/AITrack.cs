@@ -1041,7 +1041,7 @@ public class AITrack : MonoBehaviour
         for (int carIndex = 0; (carIndex < NumCars); ++carIndex)
         {
             AICar car = GetCar(carIndex);
-            if (car.Type != ECarType.SafetyCar) // leave safety car at 0 so we don't put him on grid
+            if (car != null && car.Type != ECarType.SafetyCar) // leave safety car at 0 so we don't put him on grid
                 carIndices.Add(carIndex);
         }
         carIndices.Sort((int carAIndex, int carBIndex) =>
@@ -1571,8 +1571,11 @@ public class AITrack : MonoBehaviour
                     uint carBInd = (car.GetOverlapCars()) >> carIndex2;
                     while (carBInd != 0)
                     {
-                        AICar car2 = (AICar)this.cars[carIndex2];
-                        car.CollideWithCar(car2);
+                        if ((carBInd & 1) != 0)
+                        {
+                            AICar car2 = (AICar)this.cars[carIndex2];
+                            car.CollideWithCar(car2);
+                        }
 
                         // Shift along one and repeat
                         carBInd >>= 1;

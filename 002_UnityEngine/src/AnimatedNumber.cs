@@ -50,9 +50,10 @@ public class AnimatedNumber : MonoBehaviour
     IEnumerator doCountdown(float m_delay, float m_duration)
     {
         int value = m_startValue;
+        // Reset before the delay, so Update draws the start value while it waits.
+        m_lerp = 0.0f;
         UpdateText(value);
         yield return new WaitForSecondsRealtime(m_delay);
-        m_lerp = 0.0f;
 
         // Ends only when the truncated value reaches the end value exactly; lerp past 1 clamps, so
         // it does reach it.

@@ -92,9 +92,9 @@ public class CrateDefinition : ScriptableObject {
 		int i = 0;
 
 		// When there are too few prizes, splits cycle through COMMON, RARE, COMMON, EPIC. A split
-		// that finds no prize of its type adds nothing. If no card prizes exist at all, this loop
-		// never ends.
-		while (m_prizes.Count < m_numberOfPrizes) {
+		// that finds no prize of its type adds nothing, so with no card prize at all the list stays
+		// short.
+		while (m_prizes.Count < m_numberOfPrizes && m_prizes.Any (x => x.prize == "COMMON" || x.prize == "RARE" || x.prize == "EPIC")) {
 			switch (i % 4) {
 			default:
 			case 0:

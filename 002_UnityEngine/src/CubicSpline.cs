@@ -39,11 +39,11 @@ public class CubicSpline
             {
                 dPrime[i] = (d[i] - dPrime[i - 1] * m_A[i]) / (m_B[i] - cPrime[i - 1] * m_A[i]);
             }
+            fittedValues[n - 1] = dPrime[n - 1];
             for (int i = n - 2; i >= 0; i--)
             {
                 fittedValues[i] = dPrime[i] - cPrime[i] * fittedValues[i + 1];
             }
-            fittedValues[n - 1] = dPrime[n - 1];
             return fittedValues;
         }
     }
@@ -229,13 +229,14 @@ public class CubicSpline
 
     public Vector3[] Interpolate(int N)
     {
-        // The samples are evenly spaced by distance from 0 to Dist inclusive. N ≤ 0 returns null.
+        // The samples are evenly spaced by distance from 0 to Dist inclusive; one sample is the point at 0. N ≤ 0
+        // returns null.
         if (N > 0)
         {
             var splinePoints = new Vector3[N];
             for (int i = 0; i < N; ++i)
             {
-                splinePoints[i] = GetSplinePoint(m_distMax * ((i * 1.0f) / (N - 1)));
+                splinePoints[i] = GetSplinePoint(m_distMax * ((i * 1.0f) / Mathf.Max(1, N - 1)));
             }
             return splinePoints;
         }
@@ -258,7 +259,7 @@ public class CubicSpline
             {
                 // For example, with Dist 200, start 0.8, end 1.2 and N 5, d is 160, 180, 200, 220
                 // and 240.
-                float d = m_distMax * (start + (end - start) * ((i * 1.0f) / (N - 1)));
+                float d = m_distMax * (start + (end - start) * ((i * 1.0f) / Mathf.Max(1, N - 1)));
                 splinePoints[i] = GetSplinePoint(d);
             }
             return splinePoints;

@@ -70,13 +70,14 @@ public class DriverWidget : UpdateDuringRace
     {
         // Get our relevant AI car from the AI cars array
         AICar myCar = RaceManager.GetLocalPlayerCar(m_driverID);
-        TeamLoadout loadout = SeriesList.Instance.GetTeamLoadout(myCar.Team);
-        // ID 0 maps to Driver1; any other ID maps to Driver2.
-        DriversData driver = (m_driverID == 0) ? loadout.Driver1 : loadout.Driver2;
 
 
         if (myCar)
         {
+            TeamLoadout loadout = SeriesList.Instance.GetTeamLoadout(myCar.Team);
+            // ID 0 maps to Driver1; any other ID maps to Driver2.
+            DriversData driver = (m_driverID == 0) ? loadout.Driver1 : loadout.Driver2;
+
             // Parse the required info for the UI
             m_ranking.text = myCar.RaceRank.ToOrdinal();
             m_driverName.text = driver.Name;

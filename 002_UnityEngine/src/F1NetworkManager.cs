@@ -76,9 +76,8 @@ public class F1NetworkManager : MonoBehaviour
 
     private void OnDestroy()
     {
-        // Any instance that is destroyed clears the singleton, even if it was not the registered
-        // one.
-        m_instance = null;
+        // Only the registered instance clears the singleton.
+        if (m_instance == this) m_instance = null;
     }
 
     // Update is called once per frame
@@ -187,7 +186,7 @@ public class F1NetworkManager : MonoBehaviour
 		m_networkManager.matchMaker.CreateMatch(k_matchName, k_matchSize, k_matchAdvertise, k_matchPassword, k_publicClientAddress, k_privateClientAddress, k_eloScore, m_domain, OnMatchCreated);
 	}
 
-    private static NetworkID m_networkId;
+    private static NetworkID m_networkId = NetworkID.Invalid;
 
     private void JoinMatch(NetworkID networkId)
     {
@@ -196,7 +195,7 @@ public class F1NetworkManager : MonoBehaviour
 		NetworkManager.singleton.matchMaker.JoinMatch(networkId, k_matchPassword, k_publicClientAddress, k_privateClientAddress, k_eloScore, m_domain, OnJoinedMatch);
 	}
 
-    static NetworkID m_lastMatchId;
+    static NetworkID m_lastMatchId = NetworkID.Invalid;
 
     private void LeaveMatch()
 	{
@@ -214,6 +213,7 @@ public class F1NetworkManager : MonoBehaviour
 
 		if (m_isHost)
 		{
+            m_networkId = NetworkID.Invalid;
             NetworkManager.singleton.StopHost();
         }
 		else

@@ -292,13 +292,13 @@ public class MeshTrack : MonoBehaviour
 
         Debug.LogFormat("Found points: left: {0}, right: {1}", leftIndexes.Count, rightIndexes.Count);
 
-        if (leftStartPos == default(Vector3))
+        if (!foundStarts)
         {
             Debug.LogWarning("Could not find Left Start point, halting!");
             return;
         }
 
-        if (rightStartPos == default(Vector3))
+        if (!foundEnds)
         {
             Debug.LogWarning("Could not find Right Start point, halting!");
             return;
@@ -322,9 +322,9 @@ public class MeshTrack : MonoBehaviour
 
         Debug.LogFormat("Removed duplicate vertices... Points count now: left: {0}, right: {1}", leftIndexes.Count, rightIndexes.Count);
 
-        if (leftVertices.Count != rightVertices.Count)
+        if (leftIndexes.Count != rightIndexes.Count)
         {
-            Debug.LogWarningFormat("Left and Right track points aren't the same! Left: {0}, Right: {1}", leftVertices.Count, rightVertices.Count);
+            Debug.LogWarningFormat("Left and Right track points aren't the same! Left: {0}, Right: {1}", leftIndexes.Count, rightIndexes.Count);
             return;
         }
 
@@ -689,7 +689,7 @@ public class MeshTrack : MonoBehaviour
         // Prioritize points that are close
         if (threshold >= kDistanceThreshold)
         {
-            return 1;
+            return d0.CompareTo(d1);
         }
 
         // When the two angular mismatches are within kAngleThreshold of each other, the

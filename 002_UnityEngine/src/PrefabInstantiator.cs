@@ -55,6 +55,16 @@ public class PrefabInstantiator : EnumeratedBehaviour<PrefabInstantiator>
 
 			m_instantiateCompleted = true;
 		}
+		else
+		{
+			// With nothing to load, both stages are over at once.
+			if (onInstantiatedCallback != null)
+				onInstantiatedCallback();
+			if (onStartedCallback != null)
+				onStartedCallback();
+
+			m_instantiateCompleted = true;
+		}
 	}
 
 	private IEnumerator InstantiatePrefabsAwake(GameObject[] instantiatedPrefabs)

@@ -1036,18 +1036,17 @@ public class RaceManager : MonoBehaviour
                 EventRouter.Global.RouteEvent(F1EventCode.DriverRetired, driverIndex);
 
                 // A retirement only requests the safety car if the car was not already on the
-                // final lap. MoveRetiredCarFromTrack decrements the counter without that check, so
-                // the two calls are not symmetric.
+                // final lap. MoveRetiredCarFromTrack takes the request back with the same check.
                 if(car.CurrentLap < LapCount) WantSafetyCar++;
         }
 
         public static void MoveRetiredCarFromTrack(AICar car)
         {
                 car.MoveToGarage();
-                WantSafetyCar--;
+                if (car.CurrentLap < LapCount) WantSafetyCar--;
                 // Moving a retired car out can be what completes the player's race when the last
                 // local car retires, so ranks are refreshed before RaceFinished.
-                if (HasPlayerFinished())
+                if (car.Type == ECarType.LocalPlayer && HasPlayerFinished())
                 {
                         Track.RaceRankUpdate();
                         EventRouter.Global.RouteEvent(MultiplayerEventCode.RaceFinished);
@@ -1337,10 +1336,9 @@ public class RaceManager : MonoBehaviour
 
         void UpdateWeatherFX(bool isRaining)
         {
-                // This dereferences m_weatherSystem even when weather is disabled, because
-                // UpdateWeather calls it on both branches. It requires a weather system whenever
-                // real-time updates run.
-                float gloomFactor = m_weatherSystem.GetGloomFactor();
+                // UpdateWeather calls this on both branches, so a race with no weather system
+                // draws no gloom.
+                float gloomFactor = m_weatherSystem ? m_weatherSystem.GetGloomFactor() : 0.0f;
                 // update skybox
                 if (skyMat == null)
                 {

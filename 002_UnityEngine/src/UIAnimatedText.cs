@@ -60,8 +60,8 @@ public class UIAnimatedText : MonoBehaviour
     /// <param name="text">Text to animate in.</param>
     public void Display(string text)
     {
-        // Earlier coroutines are not stopped here, so calling Display twice without Skip runs two
-        // animations writing the same text.
+        // An earlier line still typing stops, so only one animation writes the text.
+        StopAllCoroutines();
         m_fullText = text;
         StartCoroutine(animate());
     }

@@ -113,7 +113,9 @@ public class UIAutoQualifyingScreen : ZalnoviaScreenBase
     {
         base.OnWillTransitionIn();
 
-        // Configure UI for capturing track footprint.
+        // Configure UI for capturing track footprint. The texture of the last visit is released
+        // first, since each visit makes its own.
+        if (m_qualifyCamera.targetTexture != null) m_qualifyCamera.targetTexture.Release();
         RenderTexture rt = new RenderTexture(m_trackDiagram.GetComponent<ZalnoviaRawImage>().texture as RenderTexture);
         rt.width = Screen.width;
         rt.height = Screen.height;

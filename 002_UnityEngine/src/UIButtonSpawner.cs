@@ -97,6 +97,13 @@ public class UIButtonSpawner : MonoBehaviour {
 	}
 
 	//===============================================================================
+	private void Start() {
+		if(m_spawnType == ESpawnType.Start && m_button == null) {
+			Spawn();
+		}
+	}
+
+	//===============================================================================
 	private GameObject GetButtonPrefab() {
 		GameObject prefab = null;
 		if(m_buttonType == EButtonType.Normal) {

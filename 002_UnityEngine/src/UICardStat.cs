@@ -33,7 +33,7 @@ public class UICardStat : MonoBehaviour
 		m_max = max;
 		m_statbar.ShowDelta(0, m_max, 0, currentTotal);
 		m_statLabel.text = currentTotal.ToString();
-		m_deltabar.ShowDelta(0, max, currentTotal, currentTotal);
+		m_deltabar.ShowDelta(0, max, 0, currentTotal);
 		m_deltabar.Color = m_equippedColor;
 		m_deltaLabel.text = string.Empty;
 	} 

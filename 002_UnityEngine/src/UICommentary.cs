@@ -30,6 +30,8 @@ public class UICommentary : MonoBehaviour {
         m_line = comment;
         m_title.text = FormatString( comment.Title );
         m_bodyText.text = FormatString( m_line.Text );
+        // The timer of an earlier comment stops, so it cannot hide this one.
+        StopAllCoroutines();
         StartCoroutine( FeedbackTimer() );
     }
 

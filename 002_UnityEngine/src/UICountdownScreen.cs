@@ -8,15 +8,19 @@ public class UICountdownScreen : ZalnoviaScreenBase
 {
     [SerializeField]
     private ZalnoviaImage[] lights;
+    private Color[] m_lightColors;
     public override void OnWillTransitionIn()
     {
         base.OnWillTransitionIn();
         // The race is initialised before the lights are hidden, so it is ready once the countdown
         // coroutine starts.
         RaceManager.InitRace();
+        // The lights' own colours are kept the first time, since the last countdown greys them.
+        if (m_lightColors == null) m_lightColors = System.Array.ConvertAll(lights, l => l.color);
         for (var index = 0; index < lights.Length; index++)
         {
             lights[index].gameObject.SetActive(false);
+            lights[index].color = m_lightColors[index];
         }
     }
 

@@ -171,6 +171,7 @@ public class UIDriverIndicator : MonoBehaviour
         {
             m_lineRenderer.enabled = false;
             m_driverInfo.gameObject.SetActive(false);
+            positions.Remove(this);
             if (m_selectedHighlight != null)
             {
                 m_selectedHighlight.SetActive(false);
@@ -275,6 +276,11 @@ public class UIDriverIndicator : MonoBehaviour
         {
             m_selectedHighlight.SetActive(!m_isTrackCamera && m_carToFollow == RaceManager.SelectedPlayerCar);
         }
+    }
+
+    private void OnDisable()
+    {
+        positions.Remove(this);
     }
 
     /// <summary>

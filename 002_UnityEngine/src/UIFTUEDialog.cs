@@ -116,15 +116,14 @@ public class UIFTUEDialog : MonoBehaviour
     {
         string text;
 
-        // With an empty list nothing is shown, yet the index still advances, so the dialog
-        // finishes at once.
+        // With an empty list nothing is shown and the index stays at 0, so the dialog finishes at
+        // once.
         if(this.Texts.Length > 0)
         {
             text = ZalnoviaCore.Localise(this.Texts[m_index].Value);
             m_animatedText.Display(text);
+            m_index++;
         }
-
-        m_index++;
 
         // On the last line, when an action is required, the blocker is lifted and the tap prompt
         // hidden so the user can act.

@@ -51,6 +51,9 @@ public class UIFTUEIntroScreen : ZalnoviaScreenBase
            ZalnoviaSaveManager<Save>.Current.m_playerName = inputName;
            SaveManager.Save();
            m_ftueSpawner.FTUEDialog.Next();
+           // A name sent while the line is still typing only finishes the line, so the dialog is
+           // moved on once more.
+           if (m_ftueSpawner.FTUEDialog.CurrentIndex == kFTUENameInputStep) m_ftueSpawner.FTUEDialog.Next();
            m_nameInputField.gameObject.SetActive(false);
            this.m_ftueSpawner.FTUEDialog.transform.position = defaultFTUEPosition;
         }

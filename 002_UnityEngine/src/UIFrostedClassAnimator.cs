@@ -37,6 +37,11 @@ public class UIFrostedClassAnimator : MonoBehaviour
         }
     }
 
+    private void OnDestroy()
+    {
+        Destroy(image.material);
+    }
+
     private void Update()
     {
         if(DoesUseScreenshotBlur)

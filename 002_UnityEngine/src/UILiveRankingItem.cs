@@ -64,6 +64,8 @@ public class UILiveRankingItem : ZalnoviaScrollerItem
             m_timeLabel.text = "-";
 
             m_teamImage.transform.parent.gameObject.SetActive(false);
+            m_playerIndicator.SetActive(false);
+            m_rivalIndicator.SetActive(false);
         }
         else
         {

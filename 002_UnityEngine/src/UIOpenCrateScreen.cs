@@ -121,8 +121,8 @@ public class UIOpenCrateScreen : ZalnoviaScreenBase {
         if (!opened) {
             FirstTap();
         } else if (prizes.Count > 0) {
-            // A fast tap cancels the previous wait, but that wait had already dequeued its prize,
-            // so that prize is skipped on screen.
+            // A fast tap cancels the previous wait; its prize is still queued, so the new wait
+            // shows it.
             if (m_showPrize != null) StopCoroutine(m_showPrize);
 
             m_showPrize = StartCoroutine(TapChest());
@@ -144,8 +144,6 @@ public class UIOpenCrateScreen : ZalnoviaScreenBase {
     }
 
     private IEnumerator TapChest() {
-        Prize next = prizes.Dequeue();
-
         m_animator.SetBool("ShowGold", false);
         m_animator.SetBool("ShowCard", false);
         m_animator.ResetTrigger("NextPrize");
@@ -157,6 +155,7 @@ public class UIOpenCrateScreen : ZalnoviaScreenBase {
             yield return new WaitForSecondsRealtime(0.1f);
         }
 
+        Prize next = prizes.Dequeue();
         showPrize(next);
         m_animator.ResetTrigger("NextPrize");
     }

@@ -64,10 +64,9 @@ public class UIPitControls : MonoBehaviour
         ETyreType newTyre = (ETyreType)((byte)tyreIndex);
 
         AICar playerCar = RaceManager.GetLocalPlayerCar(m_driverIndex);
-        // The update event is sent before the pit state is set, so listeners run before the new
-        // state exists.
-        EventRouter.Global.RouteEvent(MultiplayerEventCode.TyresOrPitUpdated);
+        // The update event is sent once the pit state is set, so listeners read the new state.
         RaceManager.SetPitState(newTyre != ETyreType.None, m_driverIndex, newTyre, playerCar.CurrentAerodynamics, playerCar.CurrentGearing);
+        EventRouter.Global.RouteEvent(MultiplayerEventCode.TyresOrPitUpdated);
 
         Hide();
 

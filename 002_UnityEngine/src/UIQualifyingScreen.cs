@@ -197,8 +197,7 @@ public class UIQualifyingScreen : ZalnoviaScreenBase
         var playerCarb = RaceManager.GetLocalPlayerCar(1);
 
         // Repeats the Update check because the button could be pressed before Update refreshes it.
-        // Unlike Update, this assumes both cars exist.
-        bool hasBothFinished = (playerCara.LastLapTime > 0 && playerCarb.LastLapTime > 0) || RaceManager.RemainingQualifyLaps == 0;
+        bool hasBothFinished = (playerCara != null && playerCara.LastLapTime > 0 && playerCarb != null && playerCarb.LastLapTime > 0) || RaceManager.RemainingQualifyLaps == 0;
 
         if (hasBothFinished)
         {

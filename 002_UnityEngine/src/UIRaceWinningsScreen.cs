@@ -209,7 +209,7 @@ public class UIRaceWinningsScreen : ZalnoviaScreenBase
         m_rivalWinnings.m_startValue = 0;
         m_rivalWinnings.m_endValue = rivalGoldDelta;
 
-        m_wager.m_startValue = 200000;
+        m_wager.m_startValue = currentSeries.m_wager;
         m_wager.m_endValue = 0;
 
         //Add to crate points

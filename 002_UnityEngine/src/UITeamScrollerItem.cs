@@ -50,6 +50,8 @@ public class UITeamScrollerItem : ZalnoviaScrollerItem
 		{
 			m_teamIcon.color = Color.white;
 			m_profileImage.transform.parent.gameObject.SetActive(false);
+			m_playerIndicator.SetActive(false);
+			m_rivalIndicator.SetActive(false);
 			setTextAnd(m_teamName, "-");
 			setTextAnd(m_itemText, "-");
 			setTextAnd(m_points, "-");

@@ -108,7 +108,9 @@ public class UIWTEPopup : ZalnoviaScreenBase
         {
             var currentAd       = promotion.Ads[ZalnoviaSaveManager<Save>.Current.m_wteIndex];        
             // The handler is attached before ShowAd so the close event is caught. OnBackFromAd
-            // detaches it.
+            // detaches it; one left from an ad that never closed is taken off first, so it is
+            // never attached twice.
+            ZalnoviaAds.AdClosed   -= OnBackFromAd;
             ZalnoviaAds.AdClosed   += OnBackFromAd;
 
             ZalnoviaSingleton<ZalnoviaAds>.Get.ShowAd(ZalnoviaAdType.ANTIPIRACY_REWARDS);

@@ -107,8 +107,8 @@ public class WeatherSystem : ScriptableObject
         get
         {
             // This is the share of the min–max range at or above 50. With min 0 and max 100 it
-            // gives 50. With min 20 and max 60 it gives 100·(−30)/(−40) = 75.
-            return Mathf.Clamp(k_maxWeather*(MinWeatherFactor - k_factorCloudy)/(MinWeatherFactor - MaxWeatherFactor), 0.0f, k_maxWeather);
+            // gives 50. With min 20 and max 60 it gives 100·10/40 = 25.
+            return Mathf.Clamp(k_maxWeather*(MaxWeatherFactor - k_factorCloudy)/(MaxWeatherFactor - MinWeatherFactor), 0.0f, k_maxWeather);
         }
     }
 

@@ -119,7 +119,12 @@ public class ZalnoviaRapidActionButton : ZalnoviaEventTrigger, ICloneAndDeprecat
     public bool Interactable
     {
         get { return m_interactable; }
-        set { m_interactable = value; }
+        set
+        {
+            // A press held when the button is disabled is let go first, so its action ends.
+            if (!value && m_isPressed) SetPressed(false);
+            m_interactable = value;
+        }
     }
 
     public RapidActionType ActionType
@@ -363,9 +368,9 @@ public class ZalnoviaRapidActionButton : ZalnoviaEventTrigger, ICloneAndDeprecat
 
                         if (!fixedSize)
                         {
-                            // rect.center is in local units and is added unscaled to a world
-                            // position, so this matches only with unit scale.
-                            eventData.position = transform.position + new Vector3(m_rectTransform.rect.center.x, m_rectTransform.rect.center.y, 0.0f);
+                            // rect.center is in local units, so it is taken through the transform
+                            // and follows the canvas scale.
+                            eventData.position = m_rectTransform.TransformPoint(m_rectTransform.rect.center);
                             EventSystem.current.RaycastAll(eventData, results);
                             if (results.Count > 0)
                             {
@@ -535,11 +540,12 @@ public class ZalnoviaRapidActionButton : ZalnoviaEventTrigger, ICloneAndDeprecat
     }
 
     /// <summary>
-    /// Called on every pointer up and exit too, so release sound and RapidActionEnd can fire
-    /// without a matching press.
+    /// Called on every pointer up and exit too; only the release of a held press plays the release
+    /// sound and sends RapidActionEnd.
     /// </summary>
     private void SetPressed(bool isPressed)
     {
+        bool wasPressed = m_isPressed;
         m_isPressed = isPressed;
 
         var customString = (m_actionType.Value == RapidActionType.Custom) ? m_customActionString : null;
@@ -567,8 +573,8 @@ public class ZalnoviaRapidActionButton : ZalnoviaEventTrigger, ICloneAndDeprecat
                     }
                     break;
                 default:
-                    // RapidActionStart can refuse the press; then neither the first action nor
-                    // repeats occur, though m_isPressed stays true.
+                    // RapidActionStart can refuse the press; then it is let go, so neither the
+                    // first action nor repeats occur.
                     if (m_hasParentScreen && m_parentScreen.RapidActionStart(m_actionType.Value, customString, gameObject))
                     {
                         if (ActionHasCooldown())
@@ -586,11 +592,15 @@ public class ZalnoviaRapidActionButton : ZalnoviaEventTrigger, ICloneAndDeprecat
                             m_parentScreen.RapidAction(m_actionType.Value, customString, gameObject);
                         }
                     }
+                    else if (m_hasParentScreen)
+                    {
+                        m_isPressed = false;
+                    }
                     break;
 
             }
         }
-        else if (m_interactable)
+        else if (m_interactable && wasPressed)
         {
             PlaySound(m_buttonUpSound.Value);
             if (m_hasParentScreen)
@@ -608,6 +618,7 @@ public class ZalnoviaRapidActionButton : ZalnoviaEventTrigger, ICloneAndDeprecat
         {
             m_parentScreen = GetComponentInParent<ScreenEventCollector>();
         }
+        m_hasParentScreen = m_parentScreen != null;
     }
 
     public virtual bool ActionRequiresParentScreen()

@@ -87,6 +87,13 @@ namespace UnityEngine
             return true;
         }
 
+        /// <summary>
+        /// Nothing is held on a GPU headless, so there is nothing to free.
+        /// </summary>
+        public void Release()
+        {
+        }
+
         public static RenderTexture GetTemporary(int width, int height, int depthBuffer, RenderTextureFormat format)
         {
             return new RenderTexture(width, height, depthBuffer, format);

@@ -72,8 +72,7 @@ namespace UnityEngine.UI.Extensions
 
             //pull the pivot of the transform as the point (irrelevant of where the pivot actually is)
 			Vector2 localPoint = rt.pivot;
-			// Each point is expressed in canvas-local space so the renderer draws the line in the
-			// canvas's own coordinates.
+			// Each point is expressed in the renderer's own local space, where it draws the line.
 			Vector2 pivot = canvas.pivot;
 
             //create some arrays
@@ -92,7 +91,7 @@ namespace UnityEngine.UI.Extensions
             for (int i = 0; i < transforms.Length; i++)
             {
                 //get the local positions from the world space
-                localPos[i] = canvas.InverseTransformPoint(pos[i]);
+                localPos[i] = rt.InverseTransformPoint(pos[i]);
             }
 
             //loop through the local positions
@@ -104,7 +103,7 @@ namespace UnityEngine.UI.Extensions
 
             //set the points of the UILineRenderer to the vectors
             lr.Points = vectors;
-            // These points are absolute canvas coordinates rather than fractions of the rect, so
+            // These points are absolute local coordinates rather than fractions of the rect, so
             // relative sizing is turned off.
             lr.RelativeSize = false;
             lr.drivenExternally = true;
