@@ -55,6 +55,36 @@ public class CrateTests : EngineTest
     }
 
     [Fact]
+    public void EachCurrencyPrizeCountsUpFromItsOwnStart()
+    {
+        BootHome(save =>
+        {
+            save.m_crateSlots[0] = new CrateSlot(CrateType.Epic);
+            save.m_crateSlots[0].StartOpening();
+            save.m_crateSlots[0].m_unlockDate = DateTime.Now.AddMinutes(-1);
+        });
+        Host.Execute("tap CrateSlot1");
+        Assert.IsType<UIOpenCrateScreen>(CurrentScreen);
+
+        // An epic crate gives coins, then premium currency: that one counts up from none.
+        Host.Execute("tap TapScreenButton");
+        Host.Execute("wait 2");
+        Host.Execute("tap TapScreenButton");
+        Assert.Equal("0", CurrentScreen.transform.Find("PrizeNumberText").GetComponent<ZalnoviaText>().text);
+    }
+
+    // A drop multiplier that rounds every card down leaves only currency to give: fewer prizes.
+    [Fact]
+    public void ACrateWithNoCardsLeftAfterTheMultiplierGivesWhatItHas()
+    {
+        CrateDefinition pole = Resources.Load<CrateDefinition>("Data/Crates/Pole");
+        var generate = System.Threading.Tasks.Task.Run(() => pole.GeneratePrizeList(0.2f));
+
+        Assert.True(generate.Wait(10000));
+        Assert.Equal(new[] { "CASH" }, generate.Result.Select(p => p.prize));
+    }
+
+    [Fact]
     public void HurryWithoutEnoughPremiumCurrencyIsRefused()
     {
         BootHome(save =>

@@ -48,6 +48,17 @@ public class NetworkTests : EngineTest
     }
 
     [Fact]
+    public void ADuplicateManagerThatIsDestroyedLeavesTheFirstInCharge()
+    {
+        Assert.True(Host.Boot("Network"));
+        F1NetworkManager manager = F1NetworkManager.Instance;
+        UnityEngine.Object.Destroy(UnityEngine.Object.Instantiate(manager.gameObject));
+        Host.Execute("wait 0.1");
+
+        Assert.Same(manager, F1NetworkManager.Instance);
+    }
+
+    [Fact]
     public void ADrivingStyleTapReachesThatPlayerCarAloneThroughCommandAndRpc()
     {
         HostAndJoin();

@@ -15,9 +15,14 @@ public class OfferAndProfileTests : EngineTest
         Assert.Equal(100, SaveManager.Current.SoftCurrency);
         Assert.Equal(1, SaveManager.Current.m_wteIndex);
 
-        Host.Execute("tap WatchNextButton");
+        // A double tap plays one ad and gives one reward.
+        UIWTEPopup popup = ZalnoviaScreenManager.OpenPopups.OfType<UIWTEPopup>().Single();
+        popup.WatchNextVideo();
+        popup.WatchNextVideo();
+        Host.Execute("wait 1");
         Assert.Equal(100, SaveManager.Current.SoftCurrency);
         Assert.Equal(5, SaveManager.Current.PremiumCurrency);
+        Assert.Equal(2, SaveManager.Current.m_wteIndex);
 
         Host.Execute("tap WatchNextButton");
         Assert.Equal(300, SaveManager.Current.SoftCurrency);

@@ -49,6 +49,10 @@ public class RaceTests : EngineTest
     {
         StartRace();
         RaceManager.LapCount = 1;
+        // Off the grid every wheel runs on the asphalt between the kerbs, so the cars sit on the
+        // flat track and none is raised onto a kerb.
+        EngineLoop.RunSeconds(0.5f);
+        Assert.All(Cars(), c => Assert.Equal(0f, c.transform.position.y, 3));
         int finished = 0;
         RouterSubscription raceFinished = EventRouter.Global.Subscribe(new EventRouter.Handler0(() => finished++), MultiplayerEventCode.RaceFinished);
         WaitFor(() => finished > 0, 90f);
@@ -85,9 +89,14 @@ public class RaceTests : EngineTest
         StartRace();
         AICar car = RaceManager.GetLocalPlayerCar(0);
         Assert.Equal(ETyreType.Soft, car.CurrentTyres);
+        // Those told of the change read the car as it now is.
+        var told = new List<(bool, ETyreType)>();
+        RouterSubscription updated = EventRouter.Global.Subscribe(new EventRouter.Handler0(() => told.Add((car.DoPitStop, car.NextPitTyres))), MultiplayerEventCode.TyresOrPitUpdated);
         Host.Execute("tap Pit1Button");
         Host.Execute("tap HardTyres1");
+        updated.Dispose();
         Assert.True(car.DoPitStop);
+        Assert.Equal(new[] { (true, ETyreType.Hard) }, told);
 
         WaitFor(() => car.NumberOfPitStops == 1, 90f);
         Assert.Equal(ETyreType.Hard, car.CurrentTyres);
@@ -173,9 +182,25 @@ public class RaceTests : EngineTest
     }
 
     [Fact]
+    public void ACommentShownOverAnotherStaysForItsOwnTime()
+    {
+        StartRace();
+        UIAnimatorToggle commentary = CurrentScreen.transform.Find("Commentary").GetComponent<UIAnimatorToggle>();
+        EventRouter.Global.RouteEvent(MultiplayerEventCode.ShowCommentary, new PlayingLine { Title = "Lap 1", Text = "Clean start", Duration = 3f });
+        EngineLoop.RunSeconds(2f);
+        EventRouter.Global.RouteEvent(MultiplayerEventCode.ShowCommentary, new PlayingLine { Title = "Lap 1", Text = "Into turn one", Duration = 3f });
+        EngineLoop.RunSeconds(2f);
+        Assert.True(commentary.IsVisible);
+    }
+
+    [Fact]
     public void RainWetsTheTrackAndStartsTheRainEffects()
     {
         StartRace();
+        // Rain falls at a weather factor of 50 or more: a quarter of a range from 20 to 60.
+        RaceManager.Weather.MinWeatherFactor = 20f;
+        RaceManager.Weather.MaxWeatherFactor = 60f;
+        Assert.Equal(25f, RaceManager.PercentageChanceOfRain, 3);
         ParticleSystem rain = GameObject.Find("RainFalling").GetComponent<ParticleSystem>();
         SetWeather(0f);
         float dry = RaceManager.TrackWetness;

@@ -19,6 +19,17 @@ public class TrackSplineTests : EngineTest
     }
 
     [Fact]
+    public void SplineThroughPointsOnALineFollowsTheLine()
+    {
+        var spline = new CubicSpline(new[] { Vector3.zero, new Vector3(10f, 0f, 0f), new Vector3(30f, 0f, 0f), new Vector3(35f, 0f, 0f) });
+
+        foreach (float d in new[] { 5f, 20f, 32f })
+        {
+            Assert.True((spline.GetSplinePoint(d) - new Vector3(d, 0f, 0f)).magnitude < 0.01f);
+        }
+    }
+
+    [Fact]
     public void WaypointSplineWithOnePointHasNoSpline()
     {
         WaypointSpline spline = Spawn("Tests/LoopSpline").GetComponent<WaypointSpline>();

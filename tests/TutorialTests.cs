@@ -141,6 +141,18 @@ public class TutorialTests : EngineTest
         Assert.Contains(ZalnoviaScreenManager.OpenOverlays, o => o.name == "FTUESeries1");
     }
 
+    // A name sent while the question is still being typed moves the intro on, as one sent after.
+    [Fact]
+    public void ANameSentWhileTheQuestionIsTypedMovesTheIntroOn()
+    {
+        Boot();
+        CurrentScreen.GetComponentInChildren<UIAnimatedText>().m_secondsPerLetter = 0.05f;
+        Run(new[] { "tap ContinueButton", "type NameInput Robin", "wait 3", "tap ContinueButton" });
+
+        Assert.Equal("Robin", SaveManager.Current.m_playerName);
+        Assert.NotEqual(FTUEStep.Intro, FTUEConfiguration.CurrentFTUEStep());
+    }
+
     [Fact]
     public void SkipOnTheHomeDialogEndsTheTutorial()
     {
