@@ -1336,9 +1336,10 @@ public class RaceManager : MonoBehaviour
 
         void UpdateWeatherFX(bool isRaining)
         {
-                // UpdateWeather calls this on both branches, so a race with no weather system
-                // draws no gloom.
-                float gloomFactor = m_weatherSystem ? m_weatherSystem.GetGloomFactor() : 0.0f;
+                // This dereferences m_weatherSystem even when weather is disabled, because
+                // UpdateWeather calls it on both branches. It requires a weather system whenever
+                // real-time updates run.
+                float gloomFactor = m_weatherSystem.GetGloomFactor();
                 // update skybox
                 if (skyMat == null)
                 {
