@@ -229,8 +229,8 @@ public class CubicSpline
 
     public Vector3[] Interpolate(int N)
     {
-        // The samples are evenly spaced by distance from 0 to Dist inclusive; one sample is the point at 0. N ≤ 0
-        // returns null.
+        // The samples are evenly spaced by distance from 0 to Dist inclusive; one sample is the
+        // point at 0. N ≤ 0 returns null.
         if (N > 0)
         {
             var splinePoints = new Vector3[N];

@@ -122,7 +122,7 @@ public class ZalnoviaRapidActionButton : ZalnoviaEventTrigger, ICloneAndDeprecat
         set
         {
             // A press held when the button is disabled is let go first, so its action ends.
-            if (!value && m_isPressed) SetPressed(false);
+            if (!value) SetPressed(false);
             m_interactable = value;
         }
     }
